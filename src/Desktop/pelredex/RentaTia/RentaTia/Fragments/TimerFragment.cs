@@ -1,0 +1,53 @@
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Android.App;
+using System;
+using Android.Graphics;
+
+namespace RentaTia
+{
+	public class TimerFragment : Fragment
+	{
+		private View _view;
+		private  CcLocation _location;
+
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			
+		}
+
+		public TimerFragment (CcLocation location)
+		{
+			_location = location;
+		}
+
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+
+			View view = inflater.Inflate(Resource.Layout.layout_timer, container, false);
+			_view = view;
+			var tvTimer = (TextView) _view.FindViewById(Resource.Id.tvTimer);
+			tvTimer.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
+			tvTimer.SetTextSize(Android.Util.ComplexUnitType.Dip, 20f);
+			
+			tvTimer.Text = TextService.GetTexts(Resource.String.has_time,
+					GameService.Instance.GameData.Settings.Languages, true)
+					.Replace("|TIME|", _location.AvailableTime.ToString());
+			var imgClockIcon = (ImageView) _view.FindViewById(Resource.Id.imgClockIcon);
+
+			imgClockIcon.Click += (sender, e) =>
+			{
+				//start the timer, then show the text
+				_location.TimeStarted = DateTime.Now;
+				//calculate the time end
+				_location.TimeEnd = DateTime.Now.AddSeconds(_location.AvailableTime);
+				GameService.Instance.SaveGameState();
+				ActionActivity.Instance.StartTimer ();
+				ActionActivity.Instance.UpdateLocation();
+			};
+			return _view;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using Newtonsoft.Json;
+
+namespace RentaTia
+{
+	public enum CcLocationKind {Normal, Bonus};
+}

@@ -1,0 +1,247 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Locations;
+using Android.Media;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace RentaTia
+{
+	public class TakeVideoFragment : Fragment
+	{
+		private static CcAction _action;
+		private View _view;
+		private string _photoPath;
+		private bool videoShown = false;
+
+		public TakeVideoFragment(CcAction action)
+		{
+			_action = action;
+		}
+
+		public TakeVideoFragment() { }
+
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+		}
+
+		public override void OnResume()
+		{
+			if (_view != null)
+			{
+				var btnCamera = _view.FindViewById<ImageView>(Resource.Id.imgTakePhoto);
+				if (videoShown)
+					btnCamera.Visibility = ViewStates.Visible;
+				var textA = _view.FindViewById<TextView>(Resource.Id.textInstr);
+				if (videoShown)
+					textA.Visibility = ViewStates.Visible;
+			}
+
+			base.OnResume();
+		}
+
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			StrictMode.SetVmPolicy(new StrictMode.VmPolicy.Builder().Build());
+
+			base.OnCreate(savedInstanceState);
+			View view = inflater.Inflate(Resource.Layout.video, container, false);
+
+			_view = view;
+
+			var textTitle = view.FindViewById<TextView>(Resource.Id.textTitle);
+			textTitle.Text = _action.Title;
+			textTitle.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
+			textTitle.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+
+			var textInstr = view.FindViewById<TextView>(Resource.Id.textInstr);
+			textInstr.Text = _action.Description;
+			textInstr.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
+			textInstr.SetTextSize(Android.Util.ComplexUnitType.Sp, 20f);
+
+			var durMessage = TextService.GetTexts(Resource.String.actionVideoDuration, GameService.Instance.GameData.Settings.Languages);
+			durMessage = durMessage.Replace("|TIME|", "" + Math.Abs(_action.VideoDuration));
+			textInstr.Text += System.Environment.NewLine + durMessage;
+
+			if (string.IsNullOrEmpty(_action.Title))
+			{
+				textInstr.Visibility = ViewStates.Visible;
+			}
+
+			var imgTakePhoto = view.FindViewById<ImageView>(Resource.Id.imgTakePhoto);
+			imgTakePhoto.Click += (sender, e) =>
+			{
+				imgTakePhoto.Visibility = ViewStates.Invisible;
+
+				var directory = SaveLoad.CreatePhotoDir(GameService.Instance.GameData.Settings.GameId);
+				_photoPath = System.IO.Path.Combine(directory, _action.Id + ".mp4");
+
+				var takeVideoIntent = new Intent(Application.Context, typeof(VideoRecordActivity));
+				takeVideoIntent.PutExtra("fullPhotoPath", _photoPath);
+				takeVideoIntent.PutExtra("videoDuration", _action.VideoDuration);
+
+				StartActivityForResult(takeVideoIntent, 0);
+			};
+
+			var imgSound = view.FindViewById<ImageView>(Resource.Id.imgSound);
+			var imgVideo = view.FindViewById<ImageView>(Resource.Id.imgVideo);
+
+			if (_action.Video != null && !string.IsNullOrEmpty(_action.Video.File))
+			{
+				var video = _action.Video.File.ToLower();
+				if (video.EndsWith(".jpg") || video.EndsWith(".gif") || video.EndsWith(".png"))
+				{
+					videoShown = true;
+
+					try
+					{
+						// use normal image
+						var imgMedia = _view.FindViewById<ImageView>(Resource.Id.imgMedia);
+						Bitmap imgBmp = BitmapFactory.DecodeFile(_action.Video.File);
+
+						imgMedia.SetImageBitmap(imgBmp);
+						imgMedia.Visibility = ViewStates.Visible;
+						imgMedia.RequestLayout();
+
+						bool imgScaleSet = false;
+						_view.ViewTreeObserver.GlobalLayout += (sender, args) =>
+						{
+							if (!imgScaleSet)
+							{
+								imgScaleSet = true;
+
+								var ffactor = (double)imgMedia.Width / (double)imgBmp.Width;
+								if (ffactor > 1)
+								{
+									imgMedia.LayoutParameters.Height = Convert.ToInt32(imgMedia.Height * ffactor);
+									imgMedia.SetAdjustViewBounds(true);
+									imgMedia.RequestLayout();
+								}
+							}
+						};
+					}
+					catch { }
+				}
+				else
+				if (video.EndsWith(".mp3"))
+				{
+					imgSound.Visibility = ViewStates.Visible;
+					videoShown = true;
+					bool soundPlaying = false;
+					imgSound.Click += (sender, e) =>
+					{
+						if (!soundPlaying)
+						{
+							try
+							{
+								var Player = MediaPlayer.Create(ActionActivity.Instance, Android.Net.Uri.Parse(_action.Video.File));
+								soundPlaying = true;
+								Player.Start();
+								Player.Completion += delegate (object sendera, EventArgs ea)
+								{
+									soundPlaying = false;
+								};
+							}
+							catch (Exception ex)
+							{
+								soundPlaying = false;
+							}
+						}
+					};
+				}
+				else
+				{
+					imgVideo.Visibility = ViewStates.Visible;
+					imgVideo.Click += (sender, e) =>
+					{
+						videoShown = true;
+
+						var takePictureIntent = new Intent(Application.Context, typeof(VideoActivity));
+						takePictureIntent.PutExtra("videopath", _action.Video.File);
+						StartActivity(takePictureIntent);
+					};
+				}
+			}
+			else
+			{
+				videoShown = true;
+			}
+
+			return view;
+		}
+
+		public async override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+		{
+			try
+			{
+				base.OnActivityResult(requestCode, resultCode, data);
+			}
+			catch { }
+
+			try
+			{
+				if (resultCode == Result.Ok)
+				{
+					if (TakeVideoFragment._action != null)
+					{
+						TakeVideoFragment._action.Finished = true;
+						GameService.Instance.GameData.Settings.Score += TakeVideoFragment._action.Points;
+						GameService.Instance.SaveGameState();
+
+						try
+						{
+							GameService.Instance.RefreshMedia(_photoPath);
+						}
+						catch { }
+
+						MediaMetadataRetriever media = new MediaMetadataRetriever();
+						try
+						{
+							media.SetDataSource(_photoPath);
+							var phototime = TakeVideoFragment._action.VideoDuration * 1000000 / 3;
+							for (long i = 0; i < 3; i++)
+							{
+								try
+								{
+									var photoPath = _photoPath.Replace(".mp4", "_" + (i + 1) + ".jpg");
+									Bitmap bitmap = media.GetFrameAtTime(phototime / 2 + phototime * i, Option.ClosestSync);
+									var stream = new System.IO.FileStream(photoPath, System.IO.FileMode.Create);
+									bitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, stream);
+									stream.Close();
+
+									GameService.Instance.RefreshMedia(photoPath);
+								}
+								catch { }
+							}
+						}
+						catch (Exception ex)
+						{
+							var m = ex.Message;
+						}
+						finally
+						{
+							if (media != null)
+							{
+								try
+								{
+									media.Release();
+								}
+								catch (Exception ex)
+								{
+								}
+							}
+						}
+
+						ActionActivity.Instance.UpdateLocation();
+					}
+				}
+			}
+			catch { }
+		}
+	}
+}
