@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.Webkit;
 using Android.Content.Res;
 using Android.Util;
@@ -17,7 +18,7 @@ namespace RentaTia
 		{			
 		}
 
-		public static string GetTexts (int resourceId, string languages, bool twoNewlines = true)
+		public static string GetTexts (int resourceId, string languages, bool twoNewlines = true, bool withEmoticons = false, bool showDefaultTextIfEmpty = true)
 		{
 			string ret = "";
 			if (languages == null)
@@ -25,7 +26,10 @@ namespace RentaTia
 			var locales = languages.Split ('/');
 			for (int i = 0; i < locales.Length; i++)
 			{
-				ret += GetText (resourceId, locales [i].ToLower().Trim());
+				var text = GetText (resourceId, locales [i].ToLower().Trim());
+				if (text == "" && showDefaultTextIfEmpty)
+					text = GetText (resourceId, "");
+				ret += withEmoticons ? text : Regex.Replace (text, @"\p{Cs}|\p{So}", "");
 				if (i + 1 < locales.Length)
 				{
 					ret += System.Environment.NewLine;

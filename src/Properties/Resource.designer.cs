@@ -232,6 +232,12 @@ namespace RentaTia {
 		
 		public class Drawable {
 			
+			// aapt resource value: 0x7f02009e
+			public const int abs = 2130837662;
+			
+			// aapt resource value: 0x7f02009f
+			public const int actionBarBackground = 2130837663;
+			
 			// aapt resource value: 0x7f020000
 			public const int applogo = 2130837504;
 			
@@ -246,6 +252,15 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f020004
 			public const int backgroundpaper = 2130837508;
+			
+			// aapt resource value: 0x7f0200a0
+			public const int balon_3v = 2130837664;
+			
+			// aapt resource value: 0x7f0200a1
+			public const int balon_4v = 2130837665;
+			
+			// aapt resource value: 0x7f0200a2
+			public const int balon_big_v = 2130837666;
 			
 			// aapt resource value: 0x7f020005
 			public const int border = 2130837509;
@@ -270,6 +285,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f02000c
 			public const int cityAdventuresIcon = 2130837516;
+			
+			// aapt resource value: 0x7f0200a3
+			public const int clouds = 2130837667;
 			
 			// aapt resource value: 0x7f02000d
 			public const int common_full_open_on_phone = 2130837517;
@@ -403,6 +421,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f020038
 			public const int fakebutton = 2130837560;
 			
+			// aapt resource value: 0x7f0200a4
+			public const int finishquestionbubble = 2130837668;
+			
 			// aapt resource value: 0x7f020039
 			public const int flashbuttonshadow = 2130837561;
 			
@@ -411,6 +432,12 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f02003b
 			public const int flipvbutton = 2130837563;
+			
+			// aapt resource value: 0x7f0200a5
+			public const int gradiant_gray_border_top = 2130837669;
+			
+			// aapt resource value: 0x7f0200a6
+			public const int gradiant_gray_border_topsel = 2130837670;
 			
 			// aapt resource value: 0x7f02003c
 			public const int groundoverlay = 2130837564;
@@ -421,8 +448,20 @@ namespace RentaTia {
 			// aapt resource value: 0x7f02003e
 			public const int header = 2130837566;
 			
+			// aapt resource value: 0x7f0200a7
+			public const int header0 = 2130837671;
+			
+			// aapt resource value: 0x7f0200a8
+			public const int HeaderBackGammel = 2130837672;
+			
+			// aapt resource value: 0x7f0200a9
+			public const int header_without_symbol = 2130837673;
+			
 			// aapt resource value: 0x7f02003f
 			public const int Icon = 2130837567;
+			
+			// aapt resource value: 0x7f0200aa
+			public const int icon_white = 2130837674;
 			
 			// aapt resource value: 0x7f020040
 			public const int iconcamera = 2130837568;
@@ -442,6 +481,30 @@ namespace RentaTia {
 			// aapt resource value: 0x7f020045
 			public const int iconvideo = 2130837573;
 			
+			// aapt resource value: 0x7f0200ab
+			public const int img13LocationsIcon = 2130837675;
+			
+			// aapt resource value: 0x7f0200ac
+			public const int img14 = 2130837676;
+			
+			// aapt resource value: 0x7f0200ad
+			public const int img18MessagesIcon = 2130837677;
+			
+			// aapt resource value: 0x7f0200ae
+			public const int img18MessagesIconNew = 2130837678;
+			
+			// aapt resource value: 0x7f0200af
+			public const int img2LocationsIcon = 2130837679;
+			
+			// aapt resource value: 0x7f0200b0
+			public const int img3LocationsMapIcon = 2130837680;
+			
+			// aapt resource value: 0x7f0200b1
+			public const int img4ManualIcon = 2130837681;
+			
+			// aapt resource value: 0x7f0200b2
+			public const int joker_wide = 2130837682;
+			
 			// aapt resource value: 0x7f020046
 			public const int jokerbutton = 2130837574;
 			
@@ -453,6 +516,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f020049
 			public const int keyboardbutton = 2130837577;
+			
+			// aapt resource value: 0x7f0200b3
+			public const int kpa1 = 2130837683;
 			
 			// aapt resource value: 0x7f02004a
 			public const int LocationCircle = 2130837578;
@@ -553,8 +619,14 @@ namespace RentaTia {
 			// aapt resource value: 0x7f02006a
 			public const int progressbar = 2130837610;
 			
+			// aapt resource value: 0x7f0200b4
+			public const int qr = 2130837684;
+			
 			// aapt resource value: 0x7f02006b
 			public const int qrbutton = 2130837611;
+			
+			// aapt resource value: 0x7f0200b5
+			public const int rmk = 2130837685;
 			
 			// aapt resource value: 0x7f02006c
 			public const int rotateleftbutton = 2130837612;
@@ -586,6 +658,12 @@ namespace RentaTia {
 			// aapt resource value: 0x7f020075
 			public const int sherlock5 = 2130837621;
 			
+			// aapt resource value: 0x7f0200b6
+			public const int sherlock_silhouette2 = 2130837686;
+			
+			// aapt resource value: 0x7f0200b7
+			public const int shinytitle = 2130837687;
+			
 			// aapt resource value: 0x7f020076
 			public const int skipbutton = 2130837622;
 			
@@ -600,6 +678,24 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f02007a
 			public const int starticon = 2130837626;
+			
+			// aapt resource value: 0x7f0200b8
+			public const int text_ballon_10_1080x520 = 2130837688;
+			
+			// aapt resource value: 0x7f0200b9
+			public const int text_ballon_1_1080x363 = 2130837689;
+			
+			// aapt resource value: 0x7f0200ba
+			public const int text_ballon_4_1080x768 = 2130837690;
+			
+			// aapt resource value: 0x7f0200bb
+			public const int text_ballon_6_1080x767 = 2130837691;
+			
+			// aapt resource value: 0x7f0200bc
+			public const int text_ballon_9_1080x520 = 2130837692;
+			
+			// aapt resource value: 0x7f0200bd
+			public const int text_square_1_1080x567 = 2130837693;
 			
 			// aapt resource value: 0x7f02007b
 			public const int textballoon = 2130837627;
@@ -639,6 +735,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f020087
 			public const int tofrontbutton = 2130837639;
+			
+			// aapt resource value: 0x7f0200be
+			public const int UIlogoHandler = 2130837694;
 			
 			// aapt resource value: 0x7f020088
 			public const int videobutton = 2130837640;
@@ -716,11 +815,20 @@ namespace RentaTia {
 		
 		public class Id {
 			
+			// aapt resource value: 0x7f0a0090
+			public const int activityMain = 2131361936;
+			
 			// aapt resource value: 0x7f0a0005
 			public const int adjust_height = 2131361797;
 			
 			// aapt resource value: 0x7f0a0006
 			public const int adjust_width = 2131361798;
+			
+			// aapt resource value: 0x7f0a0091
+			public const int agreetxt = 2131361937;
+			
+			// aapt resource value: 0x7f0a0092
+			public const int answer = 2131361938;
 			
 			// aapt resource value: 0x7f0a000a
 			public const int auto = 2131361802;
@@ -743,11 +851,32 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0045
 			public const int btnDelete = 2131361861;
 			
+			// aapt resource value: 0x7f0a0093
+			public const int btnDeleteMedia = 2131361939;
+			
+			// aapt resource value: 0x7f0a0094
+			public const int btnEditClientKey = 2131361940;
+			
+			// aapt resource value: 0x7f0a0095
+			public const int btnErrorContinue = 2131361941;
+			
+			// aapt resource value: 0x7f0a0096
+			public const int btnErrorRetry = 2131361942;
+			
 			// aapt resource value: 0x7f0a004a
 			public const int btnFlipHorizontal = 2131361866;
 			
 			// aapt resource value: 0x7f0a004b
 			public const int btnFlipVertical = 2131361867;
+			
+			// aapt resource value: 0x7f0a0097
+			public const int btnFlipX = 2131361943;
+			
+			// aapt resource value: 0x7f0a0098
+			public const int btnFlipY = 2131361944;
+			
+			// aapt resource value: 0x7f0a0099
+			public const int btnGetGame = 2131361945;
 			
 			// aapt resource value: 0x7f0a005b
 			public const int btnJoker = 2131361883;
@@ -755,14 +884,35 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0039
 			public const int btnLogin = 2131361849;
 			
+			// aapt resource value: 0x7f0a009a
+			public const int btnMediaUpload = 2131361946;
+			
+			// aapt resource value: 0x7f0a009b
+			public const int btnNameClose = 2131361947;
+			
+			// aapt resource value: 0x7f0a009c
+			public const int btnNameContinue = 2131361948;
+			
 			// aapt resource value: 0x7f0a002a
 			public const int btnOk = 2131361834;
+			
+			// aapt resource value: 0x7f0a009d
+			public const int btnOpenMediaFolder = 2131361949;
+			
+			// aapt resource value: 0x7f0a009e
+			public const int btnPinCode = 2131361950;
+			
+			// aapt resource value: 0x7f0a009f
+			public const int btnRemove = 2131361951;
 			
 			// aapt resource value: 0x7f0a0080
 			public const int btnResetGame = 2131361920;
 			
 			// aapt resource value: 0x7f0a0084
 			public const int btnResetMedia = 2131361924;
+			
+			// aapt resource value: 0x7f0a00a0
+			public const int btnRestartGame = 2131361952;
 			
 			// aapt resource value: 0x7f0a003a
 			public const int btnRetry = 2131361850;
@@ -781,6 +931,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f0a0047
 			public const int btnSmaller = 2131361863;
+			
+			// aapt resource value: 0x7f0a00a1
+			public const int btnStopPicture = 2131361953;
 			
 			// aapt resource value: 0x7f0a008d
 			public const int btnStopVideo = 2131361933;
@@ -803,6 +956,15 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0085
 			public const int btnViewPhotos = 2131361925;
 			
+			// aapt resource value: 0x7f0a00a2
+			public const int btnZoomIn = 2131361954;
+			
+			// aapt resource value: 0x7f0a00a3
+			public const int btnZoomOut = 2131361955;
+			
+			// aapt resource value: 0x7f0a00a4
+			public const int button1 = 2131361956;
+			
 			// aapt resource value: 0x7f0a0083
 			public const int chkHighAccuracy = 2131361923;
 			
@@ -812,20 +974,35 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a008f
 			public const int contentFrame = 2131361935;
 			
+			// aapt resource value: 0x7f0a00a5
+			public const int correctContainer = 2131361957;
+			
 			// aapt resource value: 0x7f0a000b
 			public const int dark = 2131361803;
 			
 			// aapt resource value: 0x7f0a0014
 			public const int etAnswer = 2131361812;
 			
+			// aapt resource value: 0x7f0a00a6
+			public const int fragmentContainer = 2131361958;
+			
 			// aapt resource value: 0x7f0a0068
 			public const int fragment_container = 2131361896;
+			
+			// aapt resource value: 0x7f0a00a7
+			public const int header = 2131361959;
 			
 			// aapt resource value: 0x7f0a0000
 			public const int hybrid = 2131361792;
 			
 			// aapt resource value: 0x7f0a0007
 			public const int icon_only = 2131361799;
+			
+			// aapt resource value: 0x7f0a00a8
+			public const int imageViewQ = 2131361960;
+			
+			// aapt resource value: 0x7f0a00a9
+			public const int imgClockIcon = 2131361961;
 			
 			// aapt resource value: 0x7f0a0067
 			public const int imgHeader = 2131361895;
@@ -835,6 +1012,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f0a007d
 			public const int imgJoker = 2131361917;
+			
+			// aapt resource value: 0x7f0a00aa
+			public const int imgLimit = 2131361962;
 			
 			// aapt resource value: 0x7f0a0010
 			public const int imgMedia = 2131361808;
@@ -851,8 +1031,14 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0017
 			public const int imgPlayVideo = 2131361815;
 			
+			// aapt resource value: 0x7f0a00ab
+			public const int imgPlayerIcon = 2131361963;
+			
 			// aapt resource value: 0x7f0a0056
 			public const int imgQr = 2131361878;
+			
+			// aapt resource value: 0x7f0a00ac
+			public const int imgQrCode = 2131361964;
 			
 			// aapt resource value: 0x7f0a0057
 			public const int imgQuestion = 2131361879;
@@ -863,11 +1049,17 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0016
 			public const int imgSend = 2131361814;
 			
+			// aapt resource value: 0x7f0a00ad
+			public const int imgSkip = 2131361965;
+			
 			// aapt resource value: 0x7f0a005c
 			public const int imgSkipLocation = 2131361884;
 			
 			// aapt resource value: 0x7f0a0023
 			public const int imgSkipQr = 2131361827;
+			
+			// aapt resource value: 0x7f0a00ae
+			public const int imgSound = 2131361966;
 			
 			// aapt resource value: 0x7f0a008a
 			public const int imgSpinner = 2131361930;
@@ -899,6 +1091,15 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a005d
 			public const int layLocationsl = 2131361885;
 			
+			// aapt resource value: 0x7f0a00af
+			public const int ldIcons = 2131361967;
+			
+			// aapt resource value: 0x7f0a00b0
+			public const int ldJocker = 2131361968;
+			
+			// aapt resource value: 0x7f0a00b1
+			public const int ldNavOutsiderLeft = 2131361969;
+			
 			// aapt resource value: 0x7f0a000c
 			public const int light = 2131361804;
 			
@@ -910,6 +1111,9 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f0a0028
 			public const int llButtons = 2131361832;
+			
+			// aapt resource value: 0x7f0a00b2
+			public const int llErr = 2131361970;
 			
 			// aapt resource value: 0x7f0a005e
 			public const int llHeader = 2131361886;
@@ -941,6 +1145,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0043
 			public const int llPhotoElements = 2131361859;
 			
+			// aapt resource value: 0x7f0a00b3
+			public const int llSelectUsernameCode = 2131361971;
+			
 			// aapt resource value: 0x7f0a0031
 			public const int llSettings = 2131361841;
 			
@@ -950,11 +1157,20 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a003d
 			public const int llTeamName = 2131361853;
 			
+			// aapt resource value: 0x7f0a00b4
+			public const int llUploadMedia = 2131361972;
+			
+			// aapt resource value: 0x7f0a00b5
+			public const int loader = 2131361973;
+			
 			// aapt resource value: 0x7f0a0053
 			public const int locationDistText = 2131361875;
 			
 			// aapt resource value: 0x7f0a001c
 			public const int locationName = 2131361820;
+			
+			// aapt resource value: 0x7f0a00b6
+			public const int locationNavActions = 2131361974;
 			
 			// aapt resource value: 0x7f0a0087
 			public const int locationTime = 2131361927;
@@ -962,17 +1178,53 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a001b
 			public const int locationView = 2131361819;
 			
+			// aapt resource value: 0x7f0a00b7
+			public const int locationView1 = 2131361975;
+			
+			// aapt resource value: 0x7f0a00b8
+			public const int location_description = 2131361976;
+			
+			// aapt resource value: 0x7f0a00b9
+			public const int location_name = 2131361977;
+			
+			// aapt resource value: 0x7f0a00ba
+			public const int location_parent_button = 2131361978;
+			
+			// aapt resource value: 0x7f0a00bb
+			public const int location_view = 2131361979;
+			
+			// aapt resource value: 0x7f0a00bc
+			public const int locationmapFragment = 2131361980;
+			
+			// aapt resource value: 0x7f0a00bd
+			public const int mainLayout = 2131361981;
+			
 			// aapt resource value: 0x7f0a006c
 			public const int mapGoogle = 2131361900;
 			
 			// aapt resource value: 0x7f0a006b
 			public const int mapLinLay = 2131361899;
 			
+			// aapt resource value: 0x7f0a00be
+			public const int mc = 2131361982;
+			
+			// aapt resource value: 0x7f0a00bf
+			public const int mp3 = 2131361983;
+			
+			// aapt resource value: 0x7f0a00c0
+			public const int nfcView = 2131361984;
+			
 			// aapt resource value: 0x7f0a0001
 			public const int none = 2131361793;
 			
 			// aapt resource value: 0x7f0a0002
 			public const int normal = 2131361794;
+			
+			// aapt resource value: 0x7f0a00c1
+			public const int okImage = 2131361985;
+			
+			// aapt resource value: 0x7f0a00c2
+			public const int photoView = 2131361986;
 			
 			// aapt resource value: 0x7f0a0076
 			public const int place_autocomplete_clear_button = 2131361910;
@@ -1004,6 +1256,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0066
 			public const int progUpload = 2131361894;
 			
+			// aapt resource value: 0x7f0a00c3
+			public const int progressUploadMedia = 2131361987;
+			
 			// aapt resource value: 0x7f0a0073
 			public const int rbAnswer = 2131361907;
 			
@@ -1025,23 +1280,62 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0003
 			public const int satellite = 2131361795;
 			
+			// aapt resource value: 0x7f0a00c4
+			public const int scanQR = 2131361988;
+			
 			// aapt resource value: 0x7f0a002e
 			public const int scrollLocations = 2131361838;
 			
 			// aapt resource value: 0x7f0a000d
 			public const int scrollMessages = 2131361805;
 			
+			// aapt resource value: 0x7f0a00c5
+			public const int scrollSettings = 2131361989;
+			
 			// aapt resource value: 0x7f0a0042
 			public const int spinIcon = 2131361858;
+			
+			// aapt resource value: 0x7f0a00c6
+			public const int spinIcons = 2131361990;
 			
 			// aapt resource value: 0x7f0a0008
 			public const int standard = 2131361800;
 			
+			// aapt resource value: 0x7f0a00c7
+			public const int svLocations = 2131361991;
+			
+			// aapt resource value: 0x7f0a00c8
+			public const int svLocs = 2131361992;
+			
+			// aapt resource value: 0x7f0a00c9
+			public const int switchCamera = 2131361993;
+			
+			// aapt resource value: 0x7f0a00ca
+			public const int switchFlash = 2131361994;
+			
 			// aapt resource value: 0x7f0a0004
 			public const int terrain = 2131361796;
 			
+			// aapt resource value: 0x7f0a00cb
+			public const int textInstr = 2131361995;
+			
+			// aapt resource value: 0x7f0a00cc
+			public const int textText = 2131361996;
+			
+			// aapt resource value: 0x7f0a00cd
+			public const int textTitle = 2131361997;
+			
 			// aapt resource value: 0x7f0a004f
 			public const int textView = 2131361871;
+			
+			// aapt resource value: 0x7f0a00ce
+			public const int textView6 = 2131361998;
+			
+			// aapt resource value: 0x7f0a00cf
+			public const int textView8 = 2131361999;
+			
+			// aapt resource value: 0x7f0a00d0
+			public const int textViewQ = 2131362000;
 			
 			// aapt resource value: 0x7f0a0026
 			public const int textureCamera = 2131361830;
@@ -1051,6 +1345,45 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f0a008b
 			public const int textureVideo = 2131361931;
+			
+			// aapt resource value: 0x7f0a00d1
+			public const int textureView = 2131362001;
+			
+			// aapt resource value: 0x7f0a00d2
+			public const int timeView = 2131362002;
+			
+			// aapt resource value: 0x7f0a00d3
+			public const int Title = 2131362003;
+			
+			// aapt resource value: 0x7f0a00d4
+			public const int tvClientKey = 2131362004;
+			
+			// aapt resource value: 0x7f0a00d5
+			public const int tvDone = 2131362005;
+			
+			// aapt resource value: 0x7f0a00d6
+			public const int tvJockers = 2131362006;
+			
+			// aapt resource value: 0x7f0a00d7
+			public const int tvLocationsHeader = 2131362007;
+			
+			// aapt resource value: 0x7f0a00d8
+			public const int tvMessage = 2131362008;
+			
+			// aapt resource value: 0x7f0a00d9
+			public const int tvMessageTime = 2131362009;
+			
+			// aapt resource value: 0x7f0a00da
+			public const int tvMessageTitle = 2131362010;
+			
+			// aapt resource value: 0x7f0a00db
+			public const int tvNavOutsiderTitle = 2131362011;
+			
+			// aapt resource value: 0x7f0a00dc
+			public const int tvNavOutsiderTitlex = 2131362012;
+			
+			// aapt resource value: 0x7f0a00dd
+			public const int tvTimer = 2131362013;
 			
 			// aapt resource value: 0x7f0a0050
 			public const int txtBalloonText = 2131361872;
@@ -1064,8 +1397,14 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a001f
 			public const int txtCodeDescription = 2131361823;
 			
+			// aapt resource value: 0x7f0a00de
+			public const int txtDl = 2131362014;
+			
 			// aapt resource value: 0x7f0a0034
 			public const int txtDownload = 2131361844;
+			
+			// aapt resource value: 0x7f0a00df
+			public const int txtErr = 2131362015;
 			
 			// aapt resource value: 0x7f0a0036
 			public const int txtError = 2131361846;
@@ -1091,6 +1430,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a006e
 			public const int txtMessageTitle = 2131361902;
 			
+			// aapt resource value: 0x7f0a00e0
+			public const int txtNameDesc = 2131362016;
+			
 			// aapt resource value: 0x7f0a0033
 			public const int txtNrChats = 2131361843;
 			
@@ -1112,6 +1454,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a0061
 			public const int txtScore = 2131361889;
 			
+			// aapt resource value: 0x7f0a00e1
+			public const int txtSelectUsernameCode = 2131362017;
+			
 			// aapt resource value: 0x7f0a0030
 			public const int txtSettings = 2131361840;
 			
@@ -1127,14 +1472,44 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a003f
 			public const int txtTeamNameDesc = 2131361855;
 			
+			// aapt resource value: 0x7f0a00e2
+			public const int txtTime = 2131362018;
+			
 			// aapt resource value: 0x7f0a008c
 			public const int txtTimeDisplay = 2131361932;
+			
+			// aapt resource value: 0x7f0a00e3
+			public const int txtTimeRight = 2131362019;
 			
 			// aapt resource value: 0x7f0a0064
 			public const int txtUpload = 2131361892;
 			
+			// aapt resource value: 0x7f0a00e4
+			public const int txtname = 2131362020;
+			
+			// aapt resource value: 0x7f0a00e5
+			public const int txtnametext = 2131362021;
+			
+			// aapt resource value: 0x7f0a00e6
+			public const int txtupload = 2131362022;
+			
+			// aapt resource value: 0x7f0a00e7
+			public const int vid = 2131362023;
+			
 			// aapt resource value: 0x7f0a008e
 			public const int vidView = 2131361934;
+			
+			// aapt resource value: 0x7f0a00e8
+			public const int videoView = 2131362024;
+			
+			// aapt resource value: 0x7f0a00e9
+			public const int webView = 2131362025;
+			
+			// aapt resource value: 0x7f0a00ea
+			public const int webviewHtml = 2131362026;
+			
+			// aapt resource value: 0x7f0a00eb
+			public const int webviewManual = 2131362027;
 			
 			// aapt resource value: 0x7f0a0009
 			public const int wide = 2131361801;
@@ -1171,6 +1546,9 @@ namespace RentaTia {
 		
 		public class Layout {
 			
+			// aapt resource value: 0x7f030022
+			public const int action = 2130903074;
+			
 			// aapt resource value: 0x7f030000
 			public const int ActionHtml = 2130903040;
 			
@@ -1192,8 +1570,17 @@ namespace RentaTia {
 			// aapt resource value: 0x7f030006
 			public const int ActionTakeVideo = 2130903046;
 			
+			// aapt resource value: 0x7f030023
+			public const int ActivityAction = 2130903075;
+			
+			// aapt resource value: 0x7f030024
+			public const int base_actions_item = 2130903076;
+			
 			// aapt resource value: 0x7f030007
 			public const int Camera = 2130903047;
+			
+			// aapt resource value: 0x7f030025
+			public const int CameraActivity = 2130903077;
 			
 			// aapt resource value: 0x7f030008
 			public const int Chat = 2130903048;
@@ -1213,11 +1600,35 @@ namespace RentaTia {
 			// aapt resource value: 0x7f03000d
 			public const int HeaderCustomView = 2130903053;
 			
+			// aapt resource value: 0x7f030026
+			public const int Html = 2130903078;
+			
+			// aapt resource value: 0x7f030027
+			public const int IconRow = 2130903079;
+			
+			// aapt resource value: 0x7f030028
+			public const int IconSpinnerItem = 2130903080;
+			
+			// aapt resource value: 0x7f030029
+			public const int InfoQuestion = 2130903081;
+			
+			// aapt resource value: 0x7f03002a
+			public const int layout_settings = 2130903082;
+			
+			// aapt resource value: 0x7f03002b
+			public const int layout_timer = 2130903083;
+			
+			// aapt resource value: 0x7f03002c
+			public const int LoadGame = 2130903084;
+			
 			// aapt resource value: 0x7f03000e
 			public const int LocationRow = 2130903054;
 			
 			// aapt resource value: 0x7f03000f
 			public const int Locations = 2130903055;
+			
+			// aapt resource value: 0x7f03002d
+			public const int LocationsHeader = 2130903085;
 			
 			// aapt resource value: 0x7f030010
 			public const int Main = 2130903056;
@@ -1225,8 +1636,14 @@ namespace RentaTia {
 			// aapt resource value: 0x7f030011
 			public const int Manual = 2130903057;
 			
+			// aapt resource value: 0x7f03002e
+			public const int manual = 2130903086;
+			
 			// aapt resource value: 0x7f030012
 			public const int MapFragment = 2130903058;
+			
+			// aapt resource value: 0x7f03002f
+			public const int mapfragment = 2130903087;
 			
 			// aapt resource value: 0x7f030013
 			public const int MessageRow = 2130903059;
@@ -1234,8 +1651,23 @@ namespace RentaTia {
 			// aapt resource value: 0x7f030014
 			public const int Messages = 2130903060;
 			
+			// aapt resource value: 0x7f030030
+			public const int messages = 2130903088;
+			
 			// aapt resource value: 0x7f030015
 			public const int MultipleChoiceRow = 2130903061;
+			
+			// aapt resource value: 0x7f030031
+			public const int my_layout = 2130903089;
+			
+			// aapt resource value: 0x7f030032
+			public const int outsider = 2130903090;
+			
+			// aapt resource value: 0x7f030033
+			public const int PhotoEdit = 2130903091;
+			
+			// aapt resource value: 0x7f030034
+			public const int PhotoEditLand = 2130903092;
 			
 			// aapt resource value: 0x7f030016
 			public const int place_autocomplete_fragment = 2130903062;
@@ -1249,6 +1681,12 @@ namespace RentaTia {
 			// aapt resource value: 0x7f030019
 			public const int place_autocomplete_progress = 2130903065;
 			
+			// aapt resource value: 0x7f030035
+			public const int QuestionTest = 2130903093;
+			
+			// aapt resource value: 0x7f030036
+			public const int section_item = 2130903094;
+			
 			// aapt resource value: 0x7f03001a
 			public const int SeparatorRow = 2130903066;
 			
@@ -1261,11 +1699,26 @@ namespace RentaTia {
 			// aapt resource value: 0x7f03001d
 			public const int SpinnerRow = 2130903069;
 			
+			// aapt resource value: 0x7f030037
+			public const int TextBalloonLayout = 2130903095;
+			
+			// aapt resource value: 0x7f030038
+			public const int Video = 2130903096;
+			
+			// aapt resource value: 0x7f030039
+			public const int video = 2130903097;
+			
 			// aapt resource value: 0x7f03001e
 			public const int VideoCamera = 2130903070;
 			
+			// aapt resource value: 0x7f03003a
+			public const int VideoRecordActivity = 2130903098;
+			
 			// aapt resource value: 0x7f03001f
 			public const int VideoView = 2130903071;
+			
+			// aapt resource value: 0x7f03003b
+			public const int WebViewLayout = 2130903099;
 			
 			// aapt resource value: 0x7f030020
 			public const int zxingscanneractivitylayout = 2130903072;
@@ -1278,6 +1731,19 @@ namespace RentaTia {
 			}
 			
 			private Layout() {
+			}
+		}
+		
+		public class Mipmap {
+			
+			// aapt resource value: 0x7f0b0000
+			public const int murderer = 2131427328;
+			
+			static Mipmap() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Mipmap() {
 			}
 		}
 		
@@ -1295,6 +1761,18 @@ namespace RentaTia {
 			// aapt resource value: 0x7f040003
 			public const int deskbell2 = 2130968579;
 			
+			// aapt resource value: 0x7f040005
+			public const int error = 2130968581;
+			
+			// aapt resource value: 0x7f040006
+			public const int inrange = 2130968582;
+			
+			// aapt resource value: 0x7f040007
+			public const int newmsg = 2130968583;
+			
+			// aapt resource value: 0x7f040008
+			public const int ok = 2130968584;
+			
 			// aapt resource value: 0x7f040004
 			public const int Yeah = 2130968580;
 			
@@ -1308,11 +1786,41 @@ namespace RentaTia {
 		
 		public class String {
 			
+			// aapt resource value: 0x7f070041
+			public const int actionAlreadyCompleted = 2131165249;
+			
+			// aapt resource value: 0x7f070042
+			public const int actionVideoDuration = 2131165250;
+			
+			// aapt resource value: 0x7f070043
+			public const int alert_btn1 = 2131165251;
+			
+			// aapt resource value: 0x7f070044
+			public const int alert_code_solved_correctly = 2131165252;
+			
+			// aapt resource value: 0x7f070045
+			public const int alert_code_solved_wrongly = 2131165253;
+			
+			// aapt resource value: 0x7f070046
+			public const int alert_code_solved_wrongly_message = 2131165254;
+			
 			// aapt resource value: 0x7f07003d
 			public const int answerhint = 2131165245;
 			
 			// aapt resource value: 0x7f070021
 			public const int app_name = 2131165217;
+			
+			// aapt resource value: 0x7f070047
+			public const int askSkip = 2131165255;
+			
+			// aapt resource value: 0x7f070048
+			public const int askSkipQuestion = 2131165256;
+			
+			// aapt resource value: 0x7f070049
+			public const int askSkipQuestionTitle = 2131165257;
+			
+			// aapt resource value: 0x7f07004a
+			public const int askSkipTitle = 2131165258;
 			
 			// aapt resource value: 0x7f070003
 			public const int auth_google_play_services_client_facebook_display_name = 2131165187;
@@ -1419,17 +1927,62 @@ namespace RentaTia {
 			// aapt resource value: 0x7f070020
 			public const int common_signin_button_text_long = 2131165216;
 			
+			// aapt resource value: 0x7f07004b
+			public const int feedbackCorrectAnswerTop = 2131165259;
+			
+			// aapt resource value: 0x7f07004c
+			public const int feedbackProvideAnswer = 2131165260;
+			
+			// aapt resource value: 0x7f07004d
+			public const int feedbackTriesLeft = 2131165261;
+			
+			// aapt resource value: 0x7f07004e
+			public const int feedbackUnlimitedTriesLeft = 2131165262;
+			
+			// aapt resource value: 0x7f07004f
+			public const int feedbackWrongAnswerBottom = 2131165263;
+			
+			// aapt resource value: 0x7f070050
+			public const int feedbackWrongAnswerBottomLose = 2131165264;
+			
+			// aapt resource value: 0x7f070051
+			public const int gpsSetup = 2131165265;
+			
+			// aapt resource value: 0x7f070052
+			public const int has_time = 2131165266;
+			
 			// aapt resource value: 0x7f070026
 			public const int jokerQuestion = 2131165222;
 			
 			// aapt resource value: 0x7f070027
 			public const int jokerTitle = 2131165223;
 			
+			// aapt resource value: 0x7f070053
+			public const int lastChanceMsg = 2131165267;
+			
+			// aapt resource value: 0x7f070054
+			public const int locAnswerMoreTime = 2131165268;
+			
+			// aapt resource value: 0x7f070055
+			public const int locAnswerOk = 2131165269;
+			
+			// aapt resource value: 0x7f070056
+			public const int locationAnswerAnswer = 2131165270;
+			
+			// aapt resource value: 0x7f070057
+			public const int locationAnswerTitle = 2131165271;
+			
 			// aapt resource value: 0x7f07002b
 			public const int locationsHeader = 2131165227;
 			
+			// aapt resource value: 0x7f070058
+			public const int messages = 2131165272;
+			
 			// aapt resource value: 0x7f07002e
 			public const int messagesHeader = 2131165230;
+			
+			// aapt resource value: 0x7f070059
+			public const int no = 2131165273;
 			
 			// aapt resource value: 0x7f070023
 			public const int outsiderCode = 2131165219;
@@ -1440,8 +1993,17 @@ namespace RentaTia {
 			// aapt resource value: 0x7f07003a
 			public const int outsiderRightText = 2131165242;
 			
+			// aapt resource value: 0x7f07005a
+			public const int outsider_done = 2131165274;
+			
+			// aapt resource value: 0x7f07005b
+			public const int outsider_text1 = 2131165275;
+			
 			// aapt resource value: 0x7f07002c
 			public const int outsidersHeader = 2131165228;
+			
+			// aapt resource value: 0x7f07005c
+			public const int pct = 2131165276;
 			
 			// aapt resource value: 0x7f070001
 			public const int place_autocomplete_clear_button = 2131165185;
@@ -1461,8 +2023,23 @@ namespace RentaTia {
 			// aapt resource value: 0x7f070035
 			public const int qWrongMessagePoints = 2131165237;
 			
+			// aapt resource value: 0x7f07005d
+			public const int qrActionInvalidDescription = 2131165277;
+			
+			// aapt resource value: 0x7f07005e
+			public const int qrActionInvalidTitle = 2131165278;
+			
+			// aapt resource value: 0x7f07005f
+			public const int qrActionValidDescription = 2131165279;
+			
+			// aapt resource value: 0x7f070060
+			public const int qrActionValidTitle = 2131165280;
+			
 			// aapt resource value: 0x7f070032
 			public const int qrAlreadyScanned = 2131165234;
+			
+			// aapt resource value: 0x7f070061
+			public const int qrNotValid = 2131165281;
 			
 			// aapt resource value: 0x7f070033
 			public const int qrRightText = 2131165235;
@@ -1476,6 +2053,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f07002f
 			public const int qrWrongTitle = 2131165231;
 			
+			// aapt resource value: 0x7f070062
+			public const int questionDefaultTitle = 2131165282;
+			
 			// aapt resource value: 0x7f07003e
 			public const int rightAnswer = 2131165246;
 			
@@ -1485,14 +2065,26 @@ namespace RentaTia {
 			// aapt resource value: 0x7f070038
 			public const int saveImageTitle = 2131165240;
 			
+			// aapt resource value: 0x7f070063
+			public const int sectionOutsiders = 2131165283;
+			
 			// aapt resource value: 0x7f07003c
 			public const int skiplocation = 2131165244;
 			
 			// aapt resource value: 0x7f07003b
 			public const int skiplocationtitle = 2131165243;
 			
+			// aapt resource value: 0x7f070064
+			public const int tabExtra = 2131165284;
+			
+			// aapt resource value: 0x7f070065
+			public const int tabMain = 2131165285;
+			
 			// aapt resource value: 0x7f070037
 			public const int takeVideoTime = 2131165239;
+			
+			// aapt resource value: 0x7f070066
+			public const int text_points_jokers = 2131165286;
 			
 			// aapt resource value: 0x7f070025
 			public const int timedHeader = 2131165221;
@@ -1502,6 +2094,12 @@ namespace RentaTia {
 			
 			// aapt resource value: 0x7f070040
 			public const int tryAgain = 2131165248;
+			
+			// aapt resource value: 0x7f070067
+			public const int yes = 2131165287;
+			
+			// aapt resource value: 0x7f070068
+			public const int yourAnswer = 2131165288;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -20,7 +20,7 @@ using Android.Gms.Location;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using MainActivity = RentaTia.MainActivity;
-using OpenStreetMapActivity = RentaTia.OpenStreetMapActivity;
+using Environment = System.Environment;
 using Android.Net;
 using Android.Media.Effect;
 using System.IO;
