@@ -42,7 +42,10 @@ namespace Device
 		/// <summary>Boots the app and runs the commands; returns when they end or the app has no activity left.</summary>
 		public void Run(TextReader commands)
 		{
+			// the app's private files folder (SpecialFolder.Personal, the user's documents folder in .NET) is the data folder
 			Directory.CreateDirectory(Path.Combine(data, "sdcard"));
+			Directory.CreateDirectory(Path.Combine(data, ".config"));
+			File.WriteAllText(Path.Combine(data, ".config", "user-dirs.dirs"), "XDG_DOCUMENTS_DIR=\"" + data + "\"\n");
 			System.Environment.SetEnvironmentVariable("HOME", data);
 			PointSdcard();
 			HttpClient.DefaultProxy = new DeviceProxy(HttpClient.DefaultProxy);

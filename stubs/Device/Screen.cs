@@ -107,7 +107,7 @@ namespace Device
 			using (var f = File.Create(file)) bmp.Compress(Bitmap.CompressFormat.Png, 100, f);
 		}
 
-		/// <summary>A view by id name, `text:…` or a text, then `/N` for its N-th child and `#N` for the N-th match (from 1).</summary>
+		/// <summary>A view by id name, `text:…`, a text or a type name, then `/N` for its N-th child and `#N` for the N-th match (from 1).</summary>
 		public static View Find(string target)
 		{
 			var nth = 1;
@@ -123,6 +123,7 @@ namespace Device
 			{
 				matches = views.Where(v => v.Id != 0 && ResourceTable.Name("id", v.Id) == name).ToList();
 				if (matches.Count == 0) matches = views.OfType<TextView>().Where(t => string.Equals(t.Shown, name, StringComparison.OrdinalIgnoreCase)).Cast<View>().ToList();
+				if (matches.Count == 0) matches = views.Where(v => v.GetType().Name == name).ToList();
 			}
 			if (matches.Count < nth) throw new InvalidOperationException("no view " + target + (nth > 1 ? " #" + nth : ""));
 			var view = matches[nth - 1];
