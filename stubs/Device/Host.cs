@@ -47,6 +47,10 @@ namespace Device
 			Directory.CreateDirectory(Path.Combine(data, ".config"));
 			File.WriteAllText(Path.Combine(data, ".config", "user-dirs.dirs"), "XDG_DOCUMENTS_DIR=\"" + data + "\"\n");
 			System.Environment.SetEnvironmentVariable("HOME", data);
+			// each data folder is one phone, with its own device id
+			var id = Path.Combine(data, ".device-id");
+			if (!File.Exists(id)) File.WriteAllText(id, "35" + Random.Shared.NextInt64(1000000000000, 9999999999999));
+			Phone.DeviceId = File.ReadAllText(id).Trim();
 			PointSdcard();
 			HttpClient.DefaultProxy = new DeviceProxy(HttpClient.DefaultProxy);
 			Phone.Output += Print;

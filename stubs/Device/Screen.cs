@@ -123,6 +123,8 @@ namespace Device
 			{
 				matches = views.Where(v => v.Id != 0 && ResourceTable.Name("id", v.Id) == name).ToList();
 				if (matches.Count == 0) matches = views.OfType<TextView>().Where(t => string.Equals(t.Shown, name, StringComparison.OrdinalIgnoreCase)).Cast<View>().ToList();
+				// a text in two languages: one of its lines will do
+				if (matches.Count == 0) matches = views.OfType<TextView>().Where(t => t.Shown.Split('\n').Contains(name)).Cast<View>().ToList();
 				if (matches.Count == 0) matches = views.Where(v => v.GetType().Name == name).ToList();
 			}
 			if (matches.Count < nth) throw new InvalidOperationException("no view " + target + (nth > 1 ? " #" + nth : ""));

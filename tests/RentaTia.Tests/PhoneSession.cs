@@ -1,12 +1,27 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using GameServer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RentaTia.Tests
 {
-	/// <summary>Runs the host (stubs/Device) as the phone, with typed commands, as a user would; returns what it printed.</summary>
+	/// <summary>The phone (the host, stubs/Device, run as its own process, as Android runs the app) and the game server stand-in (in this process).</summary>
 	static class PhoneSession
 	{
+		static string proxy;
+		static string demo;
+
+		/// <summary>A fresh game server: no device has sent anything yet.</summary>
+		public static void StartServer()
+		{
+			Server.Start(0);
+			proxy = "http://127.0.0.1:" + Server.Port;
+		}
+
 		public static string NewData()
 		{
 			var dir = Path.Combine(Path.GetTempPath(), "rentatia-test-" + Guid.NewGuid().ToString("N"));
@@ -14,7 +29,8 @@ namespace RentaTia.Tests
 			return dir;
 		}
 
-		public static string Run(string data, string proxy, params string[] commands)
+		/// <summary>Types the commands into the phone, one a line, until they end; returns what it printed.</summary>
+		public static string Run(string data, params string[] commands)
 		{
 			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\" --data \"" + data + "\"")
 			{
@@ -29,8 +45,37 @@ namespace RentaTia.Tests
 			var errors = p.StandardError.ReadToEndAsync();
 			foreach (var c in commands) p.StandardInput.WriteLine(c);
 			p.StandardInput.Close();
-			if (!p.WaitForExit(120000)) p.Kill(true);
-			return output.Result + errors.Result;
+			if (!p.WaitForExit(180000)) p.Kill(true);
+			var text = output.Result + errors.Result;
+			Assert.DoesNotContain("crash:", text);
+			return text;
 		}
+
+		/// <summary>The commands of loading a game and choosing the team's name.</summary>
+		public static readonly string[] LoadDemo = { "wait 1", "type txtGameCode DEMO1", "tap btnGetGame", "wait 4", "type txtname Team A", "tap btnNameContinue", "wait 1" };
+
+		/// <summary>A new phone on which DEMO1 was loaded and saved: each test gets its own copy, its own device.</summary>
+		public static string Demo()
+		{
+			if (demo == null)
+			{
+				demo = NewData();
+				Run(demo, LoadDemo);
+				Assert.True(File.Exists(Path.Combine(demo, "gamestate.txt")));
+			}
+			var copy = NewData();
+			foreach (var file in Directory.GetFiles(demo, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".device-id")))
+			{
+				var target = Path.Combine(copy, Path.GetRelativePath(demo, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			return copy;
+		}
+
+		public static string DeviceId(string data) => File.ReadAllText(Path.Combine(data, ".device-id")).Trim();
+
+		/// <summary>What the server received from that phone.</summary>
+		public static string Received(string data) => string.Join("\n", Organiser.Run("received").Split('\n').Where(l => l.StartsWith("device " + DeviceId(data) + ":")));
 	}
 }

@@ -1,19 +1,77 @@
+using System.IO;
 using Xunit;
+using static RentaTia.Tests.PhoneSession;
 
 namespace RentaTia.Tests
 {
 	public class StartTests
 	{
+		public StartTests() => StartServer();
+
 		[Fact]
 		public void StartShowsLoadGameAndClientKeyDialog()
 		{
-			var output = PhoneSession.Run(PhoneSession.NewData(), null, "wait 1", "screen", "tap btnSetKey", "screen");
+			var output = Run(NewData(), "wait 1", "screen", "tap btnSetKey", "screen", "snap " + Path.GetTempFileName());
 			Assert.Contains("dialog over RentaTia.MainActivity", output);
 			Assert.Contains("EditText txtGameCode", output);
 			Assert.Contains("Button btnGetGame", output);
-			Assert.Contains("Please enter a valid Game Code or set your Client Key.", output);
+			Assert.Contains("Unknown game code: ", output);
 			Assert.Contains("Button \"Set key\"", output);
-			Assert.DoesNotContain("crash:", output);
+		}
+
+		/// <summary>Job 1: a good code downloads the game, the name step shows its name and icons, then the tabs.</summary>
+		[Fact]
+		public void LoadGame()
+		{
+			var data = NewData();
+			var output = Run(data, "wait 1", "type txtGameCode DEMO1", "tap btnGetGame", "wait 4", "screen", "type txtname Team A", "select spinIcons 1", "tap btnNameContinue", "wait 1", "screen");
+			Assert.Contains("TextView txtSelectUsernameCode \"City Adventure Demo\"", output);
+			Assert.Contains("Spinner spinIcons item 0 of 2", output);
+			Assert.Contains("tabs: [img2LocationsIcon] img13LocationsIcon img3LocationsMapIcon img18Messages", output);
+			Assert.Contains("img4ManualIcon img14", output);
+			Assert.True(File.Exists(Path.Combine(data, "sherlock2.png")) && File.Exists(Path.Combine(data, "demo1_bg.jpg")));
+			var game = File.ReadAllText(Path.Combine(data, "gamestate.txt"));
+			Assert.Contains("\"ChosenName\":\"Team A\"", game);
+			Assert.Matches("\"ChosenIcon\":\"(sherlock2|detective)\"", game);
+		}
+
+		/// <summary>The load screen's checks: an empty code does nothing, an unknown one shows the server's error, no network says so.</summary>
+		[Fact]
+		public void LoadGameMistakes()
+		{
+			var output = Run(NewData(), "wait 1", "type txtGameCode NOPE1", "tap btnGetGame", "wait 1", "screen", "type txtGameCode", "tap btnGetGame", "screen", "net off", "type txtGameCode DEMO1", "tap btnGetGame", "wait 1", "screen");
+			var screens = output.Split("> screen");
+			Assert.Contains("txtErr \"Unknown game code: NOPE1\"", screens[1]);
+			Assert.Contains("txtErr \"Unknown game code: NOPE1\"", screens[2]);
+			Assert.Contains("txtErr \"Please check if your internet connection is active.\"", screens[3]);
+		}
+
+		/// <summary>Job 2: a key from GetEncodedHash of a reseller plus the server id is saved; another is refused.</summary>
+		[Fact]
+		public void ClientKey()
+		{
+			var data = NewData();
+			var output = Run(data, "wait 1", "tap btnSetKey", "type EditText 9lwhX", "tap Set key", "screen", "type EditText sScX3", "tap Set key", "screen");
+			Assert.Contains("TextView \"Wrong client key\"", output);
+			Assert.Contains("toast: Client key saved", output);
+			Assert.Equal("{\"resellerid\":2,\"serverid\":3}", File.ReadAllText(Path.Combine(data, "shared_prefs", "net.ralvavio.rentatia_preferences.json")));
+		}
+
+		/// <summary>Job 3 and 27: a saved game comes back on the next start; back asks, Cancel stays, OK ends the app.</summary>
+		[Fact]
+		public void ResumeAndExit()
+		{
+			var data = Demo();
+			Run(data, "wait 1", "tap imgJoker", "tap Yes", "wait 11");
+			var output = Run(data, "wait 1", "screen", "back", "screen", "tap Cancel", "screen", "back", "tap OK");
+			Assert.Contains("tvJockers \": 1\"", output);
+			var screens = output.Split("> screen");
+			Assert.Contains("activity RentaTia.MainActivity\ntabs: [img2LocationsIcon]", screens[1]);
+			Assert.DoesNotContain("dialog", screens[1]);
+			Assert.Contains("dialog over RentaTia.MainActivity", screens[2]);
+			Assert.Contains("Do you want to exit the application?", screens[2]);
+			Assert.Contains("activity RentaTia.MainActivity", screens[3]);
+			Assert.EndsWith("app finished\n", output);
 		}
 	}
 }

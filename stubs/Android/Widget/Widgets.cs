@@ -95,7 +95,7 @@ namespace Android.Widget
 		{
 			if (Shown.Length == 0) return base.Describe();
 			var color = textColor.ToArgb() == Color.Black.ToArgb() ? "" : " color #" + (textColor.ToArgb() & 0xFFFFFF).ToString("X6");
-			return (text.Length > 0 ? "\"" + text.Replace("\n", "\\n") + "\"" : "hint \"" + hint + "\"") + color;
+			return (text.Length > 0 ? "\"" + text.Replace("\n", "\\n") + "\"" : "hint \"" + hint.Replace("\n", "\\n") + "\"") + color;
 		}
 	}
 
@@ -233,7 +233,8 @@ namespace Android.Widget
 		{
 			var name = ResourceTable.AnyName(imageResource);
 			var image = name != null ? "src " + name : drawable is BitmapDrawable b && b.Bitmap != null ? "image " + b.Bitmap.Width + "x" + b.Bitmap.Height : null;
-			return string.Join(" ", new[] { image, base.Describe() }.Where(s => s != null));
+			var all = string.Join(" ", new[] { image, base.Describe() }.Where(s => s != null));
+			return all.Length == 0 ? null : all;
 		}
 	}
 
