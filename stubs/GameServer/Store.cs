@@ -139,7 +139,7 @@ namespace GameServer
 			return answer.ToJsonString(Plain);
 		}
 
-		// The organiser's messages, the scores (Id -2), every location's status, outsiders' locations, the clock and OwnScore
+		// The organiser's messages, the scores (Id -2), the status of each location the organiser changed, outsiders' locations, the clock and OwnScore
 		static string CheckMessages(Device device, Game game)
 		{
 			JsonArray messages = new JsonArray(Messages.Select(m => m.DeepClone()).ToArray());
@@ -152,7 +152,10 @@ namespace GameServer
 				messages.Add(Message(-2, "Scores", Scoreboard(game), "Message", StartTime));
 				foreach (JsonNode loc in Locations(game))
 				{
-					statuses.Add(new JsonObject { ["Id"] = Str(loc["Id"]), ["Visible"] = Bool(loc["Visible"]), ["Lat"] = Dbl(loc["Lat"]), ["Lon"] = Dbl(loc["Lon"]) });
+					if (Bool(loc["Changed"]))
+					{
+						statuses.Add(new JsonObject { ["Id"] = Str(loc["Id"]), ["Visible"] = Bool(loc["Visible"]), ["Lat"] = Dbl(loc["Lat"]), ["Lon"] = Dbl(loc["Lon"]) });
+					}
 					if (Str(loc["Id"]).StartsWith("outsider"))
 					{
 						extra.Add(loc.DeepClone());
@@ -193,8 +196,8 @@ namespace GameServer
 			if (!game.Started)
 			{
 				game.Started = true;
-				int minutes = Int(game.Data["Settings"]["Duration"]);
-				game.EndTime = minutes > 0 ? DateTime.Now.AddMinutes(minutes) : DateTime.MinValue;
+				int minutes = Int(game.Data["Settings"]["Duration"]), seconds = Int(game.Data["Settings"]["DurationSeconds"]);
+				game.EndTime = seconds > 0 ? DateTime.Now.AddSeconds(seconds) : minutes > 0 ? DateTime.Now.AddMinutes(minutes) : DateTime.MinValue;
 			}
 		}
 
@@ -424,6 +427,7 @@ namespace GameServer
 			List<JsonNode> locs = Store.Games.SelectMany(g => Store.Locations(g)).Where(l => string.Equals(Store.Str(l["Id"]), locId, StringComparison.OrdinalIgnoreCase)).ToList();
 			foreach (JsonNode loc in locs)
 			{
+				loc["Changed"] = true;
 				if (visible != null)
 				{
 					loc["Visible"] = visible.Value;
