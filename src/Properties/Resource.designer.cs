@@ -887,6 +887,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f0a009a
 			public const int btnMediaUpload = 2131361946;
 			
+			// aapt resource value: 0x7f0a00ec
+			public const int btnMic = 2131362028;
+			
 			// aapt resource value: 0x7f0a009b
 			public const int btnNameClose = 2131361947;
 			

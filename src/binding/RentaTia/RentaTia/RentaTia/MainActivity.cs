@@ -235,6 +235,8 @@ namespace RentaTia
 			preferences = PreferenceManager.GetDefaultSharedPreferences(this);
 
 			btnUploadMedia.Click += BtnMediaUpload_Click;
+			btnMic = (ImageButton)FindViewById(Resource.Id.btnMic);
+			btnMic.SetOnTouchListener(this);
 
 			this.RunOnUiThread(() =>
 			{
@@ -1231,6 +1233,8 @@ namespace RentaTia
 
         public bool OnTouch(View v, MotionEvent e)
 		{
+			if (e.Action == MotionEventActions.Down) StartRecord();
+			if (e.Action == MotionEventActions.Up) StopRecord();
 			return true;
 		}
 
@@ -1521,6 +1525,9 @@ namespace RentaTia
 
 			try
 			{
+				hubConnection = new HubConnection(GameService.GamePrefixUrl);
+				adminProxy = hubConnection.CreateHubProxy("AdminHub");
+				hubConnection.Start().Wait();
 				var chanId = "CC_" + GameService.Instance.GameData.Settings.GameId;
 				adminProxy.Invoke("LoginPtt", chanId, SaveLoad.GetDeviceId());
 			}
