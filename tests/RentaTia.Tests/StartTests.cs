@@ -46,6 +46,26 @@ namespace RentaTia.Tests
 			Assert.Contains("txtErr \"Please check if your internet connection is active.\"", screens[3]);
 		}
 
+		/// <summary>Media the server can't give: the load screen reports them and offers Continue.</summary>
+		[Fact]
+		public void LoadGameWithMissingMedia()
+		{
+			var icon = Path.Combine(System.AppContext.BaseDirectory, "media", "videos", "tune.mp3");
+			File.Move(icon, icon + ".away");
+			try
+			{
+				var output = Run(NewData(), "wait 1", "type txtGameCode DEMO1", "tap btnGetGame", "wait 8", "screen", "tap btnErrorContinue", "screen");
+				var screens = output.Split("> screen");
+				Assert.Contains("txtErr \"Not all media files were downloaded\\nError downloading Loc 11 , MediaFile : tune.mp3\\n\"", screens[1]);
+				Assert.Contains("Button btnErrorContinue \"Continue\"", screens[1]);
+				Assert.DoesNotContain("dialog", screens[2]);
+			}
+			finally
+			{
+				File.Move(icon + ".away", icon);
+			}
+		}
+
 		/// <summary>Job 2: a key from GetEncodedHash of a reseller plus the server id is saved; another is refused.</summary>
 		[Fact]
 		public void ClientKey()
