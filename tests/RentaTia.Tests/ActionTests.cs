@@ -15,8 +15,6 @@ namespace RentaTia.Tests
 		/// <summary>Runs the commands on a phone with DEMO1 loaded; returns what came after each `screen`.</summary>
 		static string[] Screens(string data, params string[][] steps) => Run(data, steps.SelectMany(s => s).Prepend("wait 1").ToArray()).Split("> screen");
 
-		const string Lose2 = "Sorry, that's not the right answer. You lose 2 points.";
-
 		/// <summary>Job 8: open answers, as text (case, spaces and accents ignored) and as a number ("1665,0" is 1665); empty does nothing; wrong costs points and a try.</summary>
 		[Fact]
 		public void OpenQuestions()
@@ -28,7 +26,7 @@ namespace RentaTia.Tests
 			Assert.Contains("TextView textViewQ \"What is the capital of France?\"", s[1]);
 			Assert.DoesNotContain("dialog", s[1]);
 			Assert.Contains("dialog over RentaTia.ActionActivity", s[2]);
-			Assert.Contains(Lose2 + "\\n\\nJe hebt nog 2 pogingen.\\n\\nYou have 2 tries left.", s[2]);
+			Assert.Contains("Sorry, that's not the right answer. You lose 2 points.\\n\\nJe hebt nog 2 pogingen.\\n\\nYou have 2 tries left.", s[2]);
 			Assert.Contains("Well done, that's the right answer! You earn 10 points.", s[3]);
 			Assert.Contains("sound: ok", s[3]);
 			Assert.Contains("You earn 10 points.", s[4]);
