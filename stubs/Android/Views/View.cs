@@ -279,10 +279,12 @@ namespace Android.Views
 
 		internal virtual void LayoutChildren() { }
 
+		/// <summary>The size the parent gives the view exactly (a weighted child): its content is measured again within it.</summary>
 		internal void SetMeasured(int width, int height)
 		{
 			MeasuredWidth = width;
 			MeasuredHeight = height;
+			MeasureContent(Math.Max(0, width - PaddingLeft - PaddingRight), Math.Max(0, height - PaddingTop - PaddingBottom));
 		}
 
 		internal void FireGlobalLayout() => observer?.Fire();
