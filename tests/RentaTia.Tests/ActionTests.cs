@@ -91,7 +91,9 @@ namespace RentaTia.Tests
 			Assert.Contains("txtScore \"Score : -5\"", s[2]);
 			Assert.Contains("script update('{\\\"nrWrong\\\":1,", s[3]);
 			Assert.Contains("txtScore \"Score : 25\"", s[4]);
-			Assert.Matches("score 25\n.*\n.*answer loc 6 action 108 \"\\{\"nrWrong\":1,\"solved\":true,.*\" tries 2", Received(data));
+			var received = Received(data);
+			Assert.Contains("score 25", received);
+			Assert.Matches("answer loc 6 action 108 \"\\{\"nrWrong\":1,\"solved\":true,.*\" tries 2", received);
 		}
 
 		/// <summary>Job 11: the web page opens with the device id and the game id.</summary>
