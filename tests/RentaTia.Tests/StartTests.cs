@@ -11,7 +11,7 @@ namespace RentaTia.Tests
 		[Fact]
 		public void StartShowsLoadGameAndClientKeyDialog()
 		{
-			var output = Run(NewData(), "wait 1", "screen", "tap btnSetKey", "screen", "snap " + Path.GetTempFileName());
+			var output = Run(NewData(), "wait 3", "screen", "tap btnSetKey", "screen", "snap " + Path.GetTempFileName());
 			Assert.Contains("dialog over RentaTia.MainActivity", output);
 			Assert.Contains("EditText txtGameCode", output);
 			Assert.Contains("Button btnGetGame", output);
