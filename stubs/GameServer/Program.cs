@@ -106,7 +106,7 @@ namespace GameServer
 					{
 						message = await new StreamReader(context.Request.Body).ReadToEndAsync();
 					}
-					string answer = Store.Receive(message ?? "");
+					string answer = Store.Receive(message ?? "", context.Request.Path);
 					context.Response.ContentType = answer.StartsWith("{") ? "application/json; charset=utf-8" : "text/plain; charset=utf-8";
 					await context.Response.WriteAsync(answer);
 				}

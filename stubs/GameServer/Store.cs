@@ -71,7 +71,7 @@ namespace GameServer
 		}
 
 		// A message posted to DataReceiver.aspx; returns the answer's body
-		public static string Receive(string xml)
+		public static string Receive(string xml, string path = "")
 		{
 			string type = Field(xml, "RequestType") ?? "";
 			lock (Lock)
@@ -84,7 +84,7 @@ namespace GameServer
 				switch (type)
 				{
 					case "NewGame":
-						return NewGame(device, (Field(xml, "Code") ?? "").Trim());
+						return NewGame(device, (Field(xml, "Code") ?? "").Trim(), " reseller " + Field(xml, "Reseller") + " at " + path);
 					case "LocationUpdate":
 						device.LastLocation = Field(xml, "Lat") + " " + Field(xml, "Lon") + " acc " + Field(xml, "Accuracy");
 						device.LocationUpdates++;
@@ -121,10 +121,10 @@ namespace GameServer
 			}
 		}
 
-		static string NewGame(Device device, string code)
+		static string NewGame(Device device, string code, string from)
 		{
 			Game game = Games.FirstOrDefault(g => string.Equals(g.Code, code, StringComparison.OrdinalIgnoreCase));
-			device.Items.Add(new Sent { Kind = "newgame", Line = "newgame " + code + (game == null ? " (unknown code)" : "") });
+			device.Items.Add(new Sent { Kind = "newgame", Line = "newgame " + code + (game == null ? " (unknown code)" : "") + from });
 			if (game == null)
 			{
 				return JsonSerializer.Serialize(new { ErrorCode = 1, ErrorMessage = "Unknown game code: " + code }, Plain);

@@ -66,15 +66,16 @@ namespace RentaTia.Tests
 			}
 		}
 
-		/// <summary>Job 2: a key from GetEncodedHash of a reseller plus the server id is saved; another is refused.</summary>
+		/// <summary>Job 2: a key from GetEncodedHash of a reseller plus the server id is saved, and the next NewGame carries both; another is refused.</summary>
 		[Fact]
 		public void ClientKey()
 		{
 			var data = NewData();
-			var output = Run(data, "wait 1", "tap btnSetKey", "type EditText 9lwhX", "tap Set key", "screen", "type EditText sScX3", "tap Set key", "screen");
+			var output = Run(data, "wait 1", "tap btnSetKey", "type EditText 9lwhX", "tap Set key", "screen", "type EditText sScX3", "tap Set key", "screen", "type txtGameCode NOPE", "tap btnGetGame", "wait 2");
 			Assert.Contains("TextView \"Wrong client key\"", output);
 			Assert.Contains("toast: Client key saved", output);
 			Assert.Equal("{\"resellerid\":2,\"serverid\":3}", File.ReadAllText(Path.Combine(data, "shared_prefs", "net.ralvavio.rentatia_preferences.json")));
+			Assert.Contains("newgame NOPE (unknown code) reseller 2 at /cityadventuretest/DataReceiver.aspx", Received(data));
 		}
 
 		/// <summary>Job 3 and 27: a saved game comes back on the next start; back asks, Cancel stays, OK ends the app.</summary>
