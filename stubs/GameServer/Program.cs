@@ -86,6 +86,12 @@ namespace GameServer
 		// Requests come through the app's proxy setting in absolute form; only the path counts, whatever its prefix
 		static async Task Handle(HttpContext context)
 		{
+			if (Store.Down)
+			{
+				// `down`: the server drops every connection until `up`
+				context.Abort();
+				return;
+			}
 			try
 			{
 				string[] parts = (context.Request.Path.Value ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries);

@@ -50,6 +50,7 @@ namespace GameServer
 		public static Dictionary<string, Device> Devices = new Dictionary<string, Device>();
 		public static List<JsonObject> Messages = new List<JsonObject>();
 		public static bool Ended;
+		public static bool Down;
 		public static DateTime StartTime;
 
 		public static void Reset(string root)
@@ -66,6 +67,7 @@ namespace GameServer
 				Devices = new Dictionary<string, Device>();
 				Messages = new List<JsonObject>();
 				Ended = false;
+				Down = false;
 				StartTime = DateTime.Now;
 			}
 		}
@@ -386,10 +388,12 @@ namespace GameServer
 					case "":
 						return "";
 					case "message":
+						Match later = Regex.Match(rest, @"^\+(\d+)\s+");
+						rest = rest.Substring(later.Length);
 						int bar = rest.IndexOf('|');
-						return AddMessage(bar < 0 ? "" : rest.Substring(0, bar).Trim(), rest.Substring(bar + 1).Trim(), "Message");
+						return AddMessage(bar < 0 ? "" : rest.Substring(0, bar).Trim(), rest.Substring(bar + 1).Trim(), "Message", later.Success ? int.Parse(later.Groups[1].Value) : 0);
 					case "alert":
-						return AddMessage("Alert", rest, "Alert");
+						return AddMessage("Alert", rest, "Alert", 0);
 					case "show":
 					case "hide":
 						if (words.Length == 1)
@@ -407,18 +411,26 @@ namespace GameServer
 					case "end":
 						Store.Ended = true;
 						return "game ended";
+					case "down":
+					case "up":
+						Store.Down = command == "down";
+						return "server " + command;
 					case "received":
 						return Received();
 				}
 			}
-			return "unknown command: " + line + " (commands: message TITLE | TEXT, alert TEXT, show LOCID, hide LOCID, move LOCID LAT LON, end, received)";
+			return "unknown command: " + line + " (commands: message [+SECONDS] TITLE | TEXT, alert TEXT, show LOCID, hide LOCID, move LOCID LAT LON, end, down, up, received)";
 		}
 
-		static string AddMessage(string title, string text, string type)
+		// A message shown SECONDS from now; HTML when its text starts with a tag
+		static string AddMessage(string title, string text, string type, int seconds)
 		{
 			int id = Store.Messages.Count + 1;
-			Store.Messages.Add(Store.Message(id, title, text, type, DateTime.Now));
-			return type.ToLowerInvariant() + " " + id + " added";
+			JsonObject message = Store.Message(id, title, text, type, DateTime.Now);
+			message["TimeToShow"] = DateTime.Now.AddSeconds(seconds);
+			message["IsHtml"] = text.StartsWith("<");
+			Store.Messages.Add(message);
+			return type.ToLowerInvariant() + " " + id + " added" + (seconds > 0 ? ", shown in " + seconds + " s" : "");
 		}
 
 		// show/hide (visible given) or move a location, in every game that has it
