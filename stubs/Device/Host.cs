@@ -159,6 +159,7 @@ namespace Device
 					break;
 				case "camera": Phone.CameraImage = Path.GetFullPath(Rest(1)); break;
 				case "mic": Phone.MicFile = Path.GetFullPath(Rest(1)); break;
+				case "turn": OnUi(() => Phone.Sideways = parts[1] == "landscape"); break;
 				case "wifi": Phone.Wifi = parts[1] == "on"; break;
 				case "net": Phone.Network = parts[1] == "on"; break;
 				case "battery": Phone.Battery = int.Parse(parts[1]); break;

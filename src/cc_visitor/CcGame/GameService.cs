@@ -709,6 +709,7 @@ namespace RentaTia
                                         }
                                     case "QRCode":
                                         {
+                                            if (action.AnswerGiven == "SKIPPED" || action.AnswerGiven == "TIMEREND") photoStr = action.AnswerGiven;
                                             xmlString = String.Format(xmlPhotoStr, new object[]
                                                 {
                                                     action.LocationId,

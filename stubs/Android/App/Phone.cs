@@ -48,6 +48,13 @@ namespace Android.Runtime
 		public static bool Wifi { get; set; } = true;
 		public static bool Network { get; set; } = true;
 		public static int Battery { get; set; } = 80;
+		static bool sideways;
+		/// <summary>The phone held sideways: the activities whose orientation follows the sensor turn with it (on the main thread).</summary>
+		public static bool Sideways
+		{
+			get => sideways;
+			set { sideways = value; foreach (var a in Activities.ToList()) OrientationRequested(a); }
+		}
 		public static string DeviceId { get; set; } = "358240051111110";
 		public static readonly Dictionary<string, int> SystemSettings = new Dictionary<string, int>();
 		public static readonly HashSet<string> Granted = new HashSet<string>();
@@ -136,7 +143,7 @@ namespace Android.Runtime
 			activity.callerFragment = fragment;
 			activity.requestCode = requestCode;
 			activity.requested = replaced?.requested ?? intent.Component.GetCustomAttribute<ActivityAttribute>()?.ScreenOrientation ?? ScreenOrientation.Unspecified;
-			activity.landscape = IsLandscape(activity.requested);
+			activity.landscape = Landscape(activity.requested);
 			if (replaced == null)
 			{
 				Top?.PerformPause();
@@ -151,15 +158,14 @@ namespace Android.Runtime
 			if (Top == activity) activity.PerformResume();
 		}
 
-		static bool IsLandscape(ScreenOrientation o) => o == ScreenOrientation.Landscape || o == ScreenOrientation.SensorLandscape || o == ScreenOrientation.ReverseLandscape;
+		/// <summary>Whether an activity asking for that orientation is shown in landscape: a fixed one, else as the phone is held.</summary>
+		static bool Landscape(ScreenOrientation o) => o == ScreenOrientation.Landscape || o == ScreenOrientation.SensorLandscape || o == ScreenOrientation.ReverseLandscape
+			|| sideways && o != ScreenOrientation.Portrait && o != ScreenOrientation.SensorPortrait && o != ScreenOrientation.ReversePortrait;
 
 		/// <summary>A new requested orientation: Android recreates the activity with the same intent when the screen turns.</summary>
 		internal static void OrientationRequested(Activity activity)
 		{
-			var o = activity.requested;
-			var turns = IsLandscape(o) ? !activity.landscape
-				: (o == ScreenOrientation.Portrait || o == ScreenOrientation.SensorPortrait || o == ScreenOrientation.ReversePortrait) && activity.landscape;
-			if (!turns || activity.recreating) return;
+			if (Landscape(activity.requested) == activity.landscape || activity.recreating) return;
 			activity.recreating = true;
 			Looper.Post(() =>
 			{
@@ -200,7 +206,12 @@ namespace Android.Runtime
 				gone = Windows.Where(w => w.Activity == activity).ToList();
 				Windows.RemoveAll(w => w.Activity == activity);
 			}
-			foreach (var w in gone) w.Detach();
+			foreach (var w in gone)
+			{
+				// Android logs the dialogs an activity leaves open when it goes, and removes them
+				if (w.Dialog != null) Print("leaked window: " + activity.GetType().Name + " went under the dialog \"" + w.Dialog.Title + "\"");
+				w.Detach();
+			}
 		}
 
 		internal static void AddWindow(Window window)

@@ -95,7 +95,7 @@ namespace Android.Hardware
 		internal static readonly List<Camera> open = new List<Camera>();
 		readonly int id;
 		Parameters parameters;
-		internal SurfaceTexture texture;
+		internal object target;
 		internal bool previewing;
 
 		Camera(int id)
@@ -122,8 +122,8 @@ namespace Android.Hardware
 		public Parameters GetParameters() => parameters.Copy();
 		public void SetParameters(Parameters p) => parameters = p.Copy();
 		public void SetDisplayOrientation(int degrees) { }
-		public void SetPreviewTexture(SurfaceTexture surfaceTexture) => texture = surfaceTexture;
-		public void SetPreviewDisplay(ISurfaceHolder holder) { }
+		public void SetPreviewTexture(SurfaceTexture surfaceTexture) => target = surfaceTexture;
+		public void SetPreviewDisplay(ISurfaceHolder holder) => target = holder;
 		public void StartPreview() => previewing = true;
 		public void StopPreview() => previewing = false;
 		public void AutoFocus(IAutoFocusCallback callback) => Looper.MainLooper.Post(() => callback?.OnAutoFocus(true, this));
@@ -170,9 +170,10 @@ namespace Android.Hardware
 			return bmp;
 		}
 
-		internal static Camera PreviewingOn(SurfaceTexture texture)
+		/// <summary>The open camera that sends its preview to the texture or surface holder (a stopped preview keeps its last frame).</summary>
+		internal static Camera On(object surface)
 		{
-			lock (open) return open.LastOrDefault(c => c.previewing && c.texture == texture);
+			lock (open) return open.LastOrDefault(c => surface != null && c.target == surface);
 		}
 	}
 }
@@ -220,13 +221,13 @@ namespace Android.Views
 
 		void DrawPreview(Canvas canvas, int width, int height)
 		{
-			if (Android.Hardware.Camera.PreviewingOn(SurfaceTexture) == null) canvas.DrawRect(0, 0, width, height, new Paint { Color = Color.Black });
+			if (Android.Hardware.Camera.On(SurfaceTexture) == null) canvas.DrawRect(0, 0, width, height, new Paint { Color = Color.Black });
 			else canvas.DrawBitmap(Android.Hardware.Camera.Frame(width, height), 0, 0, null);
 		}
 
 		protected override void OnDraw(Canvas canvas) => DrawPreview(canvas, Width, Height);
 
-		internal override string Describe() => Android.Hardware.Camera.PreviewingOn(SurfaceTexture)?.State ?? (IsAvailable ? "no preview" : null);
+		internal override string Describe() => Android.Hardware.Camera.On(SurfaceTexture)?.State ?? (IsAvailable ? "no preview" : null);
 	}
 
 	public class SurfaceView : View, ISurfaceView, ISurfaceHolder
@@ -256,6 +257,8 @@ namespace Android.Views
 				Surface = null;
 			}
 		}
+
+		internal override string Describe() => Android.Hardware.Camera.On(this)?.State;
 	}
 }
 
@@ -300,6 +303,6 @@ namespace Android.Widget
 			if (playing) canvas.DrawText("playing " + System.IO.Path.GetFileName(path ?? ""), 16, Height / 2f, new Paint { Color = Color.White, TextSize = 28 });
 		}
 
-		internal override string Describe() => path == null ? null : (playing ? "playing " : "stopped ") + path;
+		internal override string Describe() => path == null ? base.Describe() : (playing ? "playing " : "stopped ") + path;
 	}
 }

@@ -129,6 +129,8 @@ namespace Android.Views
 		{
 			var name = ResourceTable.Name("layout", resource);
 			var file = name == null ? null : System.IO.Path.Combine(ResourceTable.Folder, "layout", name + ".axml");
+			// a layout may be .xml too: video.xml beside Video.axml, which MSBuild (ignoring case) would not copy as video.axml
+			if (file != null && !File.Exists(file)) file = System.IO.Path.ChangeExtension(file, ".xml");
 			if (file == null || !File.Exists(file)) throw new Android.Content.Res.Resources.NotFoundException("Layout resource ID #0x" + resource.ToString("x"));
 			var view = Create(XDocument.Load(file).Root, root);
 			if (root != null && attachToRoot)
