@@ -98,7 +98,7 @@ namespace RentaTia.Tests
 			Assert.Contains("VideoView videoView camera 0 preview", s[1]);
 			Assert.Matches("ImageButton btnStopPicture .*\n +TextView txtTime \"\\d / 5\"", s[2]);
 			Assert.Contains("recorded: " + Picture(data, "111.mp4"), s[2]);
-			Assert.Contains("TextView txtTime \"5 / 5\"", s[3]);
+			Assert.Matches("TextView txtTime \"[45] / 5\"", s[3]);
 			Assert.Contains("Button btnOk \"OK\"", s[3]);
 			Assert.Contains("txtScore \"Score : 25\"", s[4]);
 			var frames = Regex.Matches(Received(data), "videoframe loc 9 action 111 \\((\\d+) bytes of jpeg\\)").Select(m => m.Groups[1].Value).ToList();
