@@ -148,6 +148,8 @@ namespace Device
 				case "touch": OnUi(() => Touch(Screen.Find(parts[1]), parts.Skip(2).ToArray())); break;
 				case "back": OnUi(Back); break;
 				case "home": OnUi(() => Phone.Top.OnOptionsItemSelected(new MenuItem(Android.Resource.Id.Home))); break;
+				case "lock": OnUi(() => Phone.Top.PerformPause()); break;
+				case "unlock": OnUi(() => Phone.Top.PerformResume()); break;
 				case "gps":
 					if (parts[1] == "on" || parts[1] == "off") Phone.GpsEnabled = parts[1] == "on";
 					else

@@ -129,7 +129,7 @@ namespace GameServer
 			device.Items.Add(new Sent { Kind = "newgame", Line = "newgame " + code + (game == null ? " (unknown code)" : "") + from });
 			if (game == null)
 			{
-				return JsonSerializer.Serialize(new { ErrorCode = 1, ErrorMessage = "Unknown game code: " + code }, Plain);
+				return JsonSerializer.Serialize(new { ErrorCode = 1, ErrorMessage = code == "" ? "Enter the game code of your game." : "Unknown game code: " + code }, Plain);
 			}
 			Begin(game);
 			device.GameId = game.Id;
@@ -144,7 +144,7 @@ namespace GameServer
 		// The organiser's messages, the scores (Id -2), the status of each location the organiser changed, outsiders' locations, the clock and OwnScore
 		static string CheckMessages(Device device, Game game)
 		{
-			JsonArray messages = new JsonArray(Messages.Select(m => m.DeepClone()).ToArray());
+			JsonArray messages = new JsonArray(Messages.Where(m => m["TimeToShow"].GetValue<DateTime>() <= DateTime.Now).Select(m => m.DeepClone()).ToArray());
 			JsonArray extra = new JsonArray();
 			JsonArray statuses = new JsonArray();
 			int between = 10;

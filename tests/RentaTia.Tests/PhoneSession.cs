@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using GameServer;
 using Xunit;
 
@@ -29,7 +32,7 @@ namespace RentaTia.Tests
 			return dir;
 		}
 
-		/// <summary>Types the commands into the phone, one a line, until they end; returns what it printed.</summary>
+		/// <summary>Types the commands into the phone, one a line, until they end; returns what it printed. "server …" is the organiser's command, given once the phone has begun the command before it.</summary>
 		public static string Run(string data, params string[] commands)
 		{
 			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\" --data \"" + data + "\"")
@@ -41,12 +44,26 @@ namespace RentaTia.Tests
 			};
 			start.Environment["HTTP_PROXY"] = proxy ?? "http://127.0.0.1:9";
 			using var p = Process.Start(start);
-			var output = p.StandardOutput.ReadToEndAsync();
+			var output = new StringBuilder();
+			p.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+			p.BeginOutputReadLine();
 			var errors = p.StandardError.ReadToEndAsync();
-			foreach (var c in commands) p.StandardInput.WriteLine(c);
+			int typed = 0;
+			foreach (var c in commands)
+			{
+				if (c.StartsWith("server "))
+				{
+					SpinWait.SpinUntil(() => { lock (output) return Regex.Matches(output.ToString(), "^> ", RegexOptions.Multiline).Count >= typed; }, 60000);
+					Organiser.Run(c.Substring(7));
+					continue;
+				}
+				p.StandardInput.WriteLine(c);
+				typed++;
+			}
 			p.StandardInput.Close();
 			if (!p.WaitForExit(180000)) p.Kill(true);
-			var text = output.Result + errors.Result;
+			p.WaitForExit();
+			var text = output + errors.Result;
 			Assert.DoesNotContain("crash:", text);
 			return text;
 		}

@@ -15,7 +15,7 @@ namespace RentaTia.Tests
 			Assert.Contains("dialog over RentaTia.MainActivity", output);
 			Assert.Contains("EditText txtGameCode", output);
 			Assert.Contains("Button btnGetGame", output);
-			Assert.Contains("Unknown game code: ", output);
+			Assert.Contains("txtErr \"Enter the game code of your game.\"", output);
 			Assert.Contains("Button \"Set key\"", output);
 		}
 
@@ -46,7 +46,7 @@ namespace RentaTia.Tests
 			Assert.Contains("txtErr \"Please check if your internet connection is active.\"", screens[3]);
 		}
 
-		/// <summary>Media the server can't give: the load screen reports them and offers Continue.</summary>
+		/// <summary>Media the server can't give: the load screen reports them and offers Continue; the tabs come when the app is back in front.</summary>
 		[Fact]
 		public void LoadGameWithMissingMedia()
 		{
@@ -54,11 +54,12 @@ namespace RentaTia.Tests
 			File.Move(icon, icon + ".away");
 			try
 			{
-				var output = Run(NewData(), "wait 1", "type txtGameCode DEMO1", "tap btnGetGame", "wait 8", "screen", "tap btnErrorContinue", "screen");
+				var output = Run(NewData(), "wait 1", "type txtGameCode DEMO1", "tap btnGetGame", "wait 8", "screen", "tap btnErrorContinue", "screen", "lock", "unlock", "wait 1", "screen");
 				var screens = output.Split("> screen");
 				Assert.Contains("txtErr \"Not all media files were downloaded\\nError downloading Loc 11 , MediaFile : tune.mp3\\n\"", screens[1]);
 				Assert.Contains("Button btnErrorContinue \"Continue\"", screens[1]);
 				Assert.DoesNotContain("dialog", screens[2]);
+				Assert.Contains("tabs: [img2LocationsIcon]", screens[3]);
 			}
 			finally
 			{

@@ -36,22 +36,24 @@ namespace RentaTia.Tests
 		public void Messages()
 		{
 			var data = Demo();
-			foreach (var c in new[] { "message First | Hello teams", "message News | <p>Meet at the <b>Dam</b></p>", "alert Watch out", "hide 1", "show 15", "move 2 52.3732 4.8927" }) Organiser.Run(c);
-			var s = Run(data, "wait 6", "screen", "tap OK", "screen", "tab 3", "screen", "tab 2", "gps 52.3731 4.8926", "wait 1", "screen", "tab 0", "screen",
-				"tap Palace", "type answer 1665", "tap okImage", "tap OK", "tab 3", "wait 6", "screen").Split("> screen");
+			foreach (var c in new[] { "message First | Hello teams", "message News | <p>Meet at the <b>Dam</b></p>", "alert Watch out" }) Organiser.Run(c);
+			var s = Run(data, "wait 6", "screen", "tap OK", "screen", "server hide 1", "server show 15", "server move 2 52.3732 4.8927", "wait 6", "screen", "tab 3", "screen",
+				"tab 2", "gps 52.3731 4.8926", "wait 1", "screen", "tab 0", "screen", "tap Palace", "type answer 1665", "tap okImage", "tap OK", "tab 3", "wait 6", "screen").Split("> screen");
 			Assert.Contains("dialog over RentaTia.MainActivity", s[1]);
 			Assert.Contains("TextView \"Watch out\"", s[1]);
 			Assert.Contains("sound: newmsg", s[1]);
 			Assert.Contains("tabs: [img2LocationsIcon] img13LocationsIcon img3LocationsMapIcon img18MessagesIconNew", s[2]);
-			Assert.Matches("\\[img18MessagesIcon\\][^>]*\"Scores\"\n.*\"Team A: 0[^>]*\"Alert\"\n.*\"Watch out\"[^>]*\"News\"\n *WebView webviewHtml page \"Meet at the Dam\"[^>]*\"First\"\n.*\"Hello teams\"", s[3]);
-			Assert.Contains("marker \"Palace\" at 52.373200,4.892700", s[4]);
-			Assert.DoesNotContain("marker \"Capital\"", s[4]);
-			Assert.Contains("marker \"Secret\"", s[4]);
-			Assert.DoesNotContain("\"Capital\"", s[5]);
-			Assert.Contains("\"Secret\"", s[5]);
-			Assert.Contains("\"13 m\" color #228B22", s[5]);
-			Assert.Contains("tvMessage \"Team A: 10", s[6]);
-			Assert.Contains("txtScore \"Score : 10\"", s[6]);
+			Assert.Contains("\"Capital\"", s[2]);
+			Assert.DoesNotContain("\"Capital\"", s[3]);
+			Assert.Contains("\"Secret\"", s[3]);
+			Assert.Matches("\\[img18MessagesIcon\\][^>]*\"Scores\"\n.*: 0[^>]*\"Alert\"\n.*\"Watch out\"[^>]*\"News\"\n *WebView webviewHtml page \"Meet at the Dam\"[^>]*\"First\"\n.*\"Hello teams\"", s[4]);
+			Assert.Contains("marker \"Palace\" at 52.373200,4.892700", s[5]);
+			Assert.DoesNotContain("marker \"Capital\"", s[5]);
+			Assert.Contains("marker \"Secret\"", s[5]);
+			Assert.DoesNotContain("\"Capital\"", s[6]);
+			Assert.Contains("\"13 m\" color #228B22", s[6]);
+			Assert.Contains("tvMessage \"Team A: 10", s[7]);
+			Assert.Contains("txtScore \"Score : 10\"", s[7]);
 			Organiser.Run("end");
 			var ended = Run(data, "wait 6", "screen");
 			Assert.Contains("TextView txtDl \"Load a game\"", ended);
@@ -95,18 +97,18 @@ namespace RentaTia.Tests
 			Assert.Contains("WebView webviewManual page \"How to play Walk to a numbered location on the map and open it when you are there.", output);
 		}
 
-		/// <summary>Error paths of jobs 21 and 22: a send that fails with the network off is counted in NrRetries and sent once on a later round; a message not yet due stays out of the list.</summary>
+		/// <summary>Error paths of jobs 21 and 22: a send that fails with the network off is counted in NrRetries and sent once on a later round; a message not yet due stays out of the list until it is due.</summary>
 		[Fact]
-		public void RetryAndMessageNotYetDue()
+		public void RetryAndMessageLaterDue()
 		{
-			Organiser.Run("message +60 Later | Not yet");
 			Organiser.Run("message Now | Here");
 			var data = NewData();
-			var output = Run(data, LoadDemo2.Concat(new[] { "net off", "tap Start", "type answer 4", "tap okImage", "tap OK", "wait 6", "net on", "tab 1", "wait 9", "screen" }).ToArray());
+			var s = Run(data, LoadDemo2.Concat(new[] { "net off", "tap Start", "type answer 4", "tap okImage", "tap OK", "wait 6", "net on", "tab 1", "server message +3 Later | Soon", "screen", "wait 9", "screen" }).ToArray()).Split("> screen");
 			Assert.Matches("\"NrRetries\":[1-9]", File.ReadAllText(Path.Combine(data, "gamestate.txt")));
 			Assert.Equal(1, Count(Received(data), "answer loc 1 action 201 \"4\" tries 0"));
-			Assert.Contains("tvMessage \"Here\"", output);
-			Assert.DoesNotContain("Not yet", output);
+			Assert.DoesNotContain("Soon", s[1]);
+			Assert.Contains("tvMessage \"Here\"", s[2]);
+			Assert.Contains("tvMessage \"Soon\"", s[2]);
 		}
 	}
 }

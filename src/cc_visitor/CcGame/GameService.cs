@@ -996,6 +996,7 @@ namespace RentaTia
                                             try
                                             {
                                                 MainActivity.Instance.map.UpdateMap(locsUpdated);
+                                                MainActivity.Instance.locations.UpdateFragment(false);
                                             }
                                             catch
                                             {
