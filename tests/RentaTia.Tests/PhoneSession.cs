@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using GameServer;
 using Xunit;
@@ -45,7 +44,13 @@ namespace RentaTia.Tests
 			start.Environment["HTTP_PROXY"] = proxy ?? "http://127.0.0.1:9";
 			using var p = Process.Start(start);
 			var output = new StringBuilder();
-			p.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+			int begun = 0;
+			p.OutputDataReceived += (_, e) =>
+			{
+				if (e.Data == null) return;
+				lock (output) output.AppendLine(e.Data);
+				if (e.Data.StartsWith("> ")) Interlocked.Increment(ref begun);
+			};
 			p.BeginOutputReadLine();
 			var errors = p.StandardError.ReadToEndAsync();
 			int typed = 0;
@@ -53,7 +58,7 @@ namespace RentaTia.Tests
 			{
 				if (c.StartsWith("server "))
 				{
-					SpinWait.SpinUntil(() => { lock (output) return Regex.Matches(output.ToString(), "^> ", RegexOptions.Multiline).Count >= typed; }, 60000);
+					SpinWait.SpinUntil(() => Volatile.Read(ref begun) >= typed, 60000);
 					Organiser.Run(c.Substring(7));
 					continue;
 				}
