@@ -2071,6 +2071,9 @@ namespace RentaTia {
 			// aapt resource value: 0x7f070063
 			public const int sectionOutsiders = 2131165283;
 			
+			// aapt resource value: 0x7f070069
+			public const int settingsPin = 2131165289;
+			
 			// aapt resource value: 0x7f07003c
 			public const int skiplocation = 2131165244;
 			

@@ -29,7 +29,8 @@ namespace RentaTia
 		public static void DeleteVideos() {
 
 			foreach (string file in Directory.EnumerateFiles(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal))) {
-				File.Delete (file);
+				if (Array.IndexOf(new[] { ".jpg", ".png", ".gif", ".m4v", ".mp3", ".mp4", ".avi" }, Path.GetExtension(file).ToLower()) >= 0)
+					File.Delete (file);
 			}
 
 		}
@@ -94,7 +95,7 @@ namespace RentaTia
 				catch (Exception) {
 					Thread.Sleep(100);
 					if (tryes > 10) {
-						break;
+						throw;
 					}
 
 				}
@@ -152,6 +153,7 @@ namespace RentaTia
 			}
 			catch(Exception ex) {
 				_ = ex.Message; 
+				throw;
 			}
 			    
 		}

@@ -52,6 +52,7 @@ namespace RentaTia
             }
             set 
             {
+                activeText = value;
             }
         }
 

@@ -13,7 +13,7 @@ namespace RentaTia
 			else
 			{
 				double theta = from.Lon - to.Lon;
-				double dist = Math.Acos(Math.Sin(deg2rad(from.Lat)) * Math.Sin(deg2rad(to.Lat)) + Math.Cos(deg2rad(from.Lat)) * Math.Cos(deg2rad(to.Lat)) * Math.Cos(deg2rad(theta)));
+				double dist = Math.Acos(Math.Clamp(Math.Sin(deg2rad(from.Lat)) * Math.Sin(deg2rad(to.Lat)) + Math.Cos(deg2rad(from.Lat)) * Math.Cos(deg2rad(to.Lat)) * Math.Cos(deg2rad(theta)), -1, 1));
 				dist = rad2deg(dist);
 				dist = (dist * 60) * 1.1515;//in miles
 				dist = dist * 1.609344;//in Kilometers
@@ -60,6 +60,8 @@ namespace RentaTia
 				Lon = currentPoint.Lon
 			};
 			double distance = DistanceTo(currentPoint, nextPoint);
+			if (distance == 0)
+				return clone;
 			var result = new GeoPoint()
 			{
 				Lat = nextPoint.Lat - currentPoint.Lat,

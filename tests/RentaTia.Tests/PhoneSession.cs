@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using GameServer;
@@ -16,12 +18,21 @@ namespace RentaTia.Tests
 	{
 		static string proxy;
 		static string demo;
+		static TcpListener silent;
 
 		/// <summary>A fresh game server: no device has sent anything yet.</summary>
 		public static void StartServer()
 		{
 			Server.Start(0);
 			proxy = "http://127.0.0.1:" + Server.Port;
+		}
+
+		/// <summary>A network that takes the app's connections and never answers.</summary>
+		public static void SilentNetwork()
+		{
+			silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			proxy = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port;
 		}
 
 		public static string NewData()

@@ -21,12 +21,12 @@ namespace RentaTia.Tests
 			return dir;
 		}
 
-		/// <summary>Job 25: a wrong PIN keeps the settings hidden; version, client key, the GPS boxes (high accuracy takes effect on the next start), open the media folder, upload on wifi, reset.</summary>
+		/// <summary>Job 25: a wrong PIN keeps the settings hidden; version, client key, the GPS boxes (high accuracy takes effect on the next start), open the media folder, upload on wifi (an enhanced photo instead of its original), reset.</summary>
 		[Fact]
 		public void SettingsTab()
 		{
 			var data = Demo();
-			var photos = Photos(data, "8.jpg", "8_small.jpg", "9.mp4");
+			var photos = Photos(data, "7.jpg", "7_enhance.jpg", "8.jpg", "8_small.jpg", "9.mp4");
 			var s = Run(data, "wait 1", "tab 5", "tap btnPinCode", "type EditText 1234", "tap Login", "screen", "tap btnPinCode", "type EditText 5678", "tap Login", "screen",
 				"tap btnEditClientKey", "type EditText sScX3", "tap Set key", "tap chkHighAccuracy", "screen", "tap OK", "tap chkMock", "tap btnOpenMediaFolder", "tap btnUploadMedia", "wait 1", "screen").Split("> screen");
 			Assert.Contains("textView6 \"RentaTia (version 2.4.1 )\"", s[1]);
@@ -45,7 +45,9 @@ namespace RentaTia.Tests
 			Assert.Contains("upload 101/8.jpg 1 bytes", received);
 			Assert.Contains("upload 101/8_small.jpg 1 bytes", received);
 			Assert.Contains("upload 101/9.mp4 1 bytes", received);
-			Assert.Empty(Directory.GetFiles(photos));
+			Assert.Contains("upload 101/7_enhance.jpg 1 bytes", received);
+			Assert.DoesNotContain("upload 101/7.jpg", received);
+			Assert.Equal(new[] { Path.Combine(photos, "7.jpg") }, Directory.GetFiles(photos));
 
 			s = Run(data, Login.Concat(new[] { "screen", "tap btnRestartGame", "tap OK", "wait 1", "screen" }).ToArray()).Split("> screen");
 			Assert.Contains("location updates: balanced power", s[0]);

@@ -79,7 +79,7 @@ namespace RentaTia.Tests
 			Assert.Contains("newgame NOPE (unknown code) reseller 2 at /cityadventuretest/DataReceiver.aspx", Received(data));
 		}
 
-		/// <summary>Job 3 and 27: a saved game comes back on the next start; back asks, Cancel stays, OK ends the app.</summary>
+		/// <summary>Job 3 and 27: a saved game comes back on the next start, also on a network that does not answer; back asks, Cancel stays, OK ends the app.</summary>
 		[Fact]
 		public void ResumeAndExit()
 		{
@@ -94,6 +94,8 @@ namespace RentaTia.Tests
 			Assert.Contains("Do you want to exit the application?", screens[2]);
 			Assert.Contains("activity RentaTia.MainActivity", screens[3]);
 			Assert.EndsWith("app finished\n", output);
+			SilentNetwork();
+			Assert.Contains("activity RentaTia.MainActivity\ntabs: [img2LocationsIcon]", Run(data, "wait 1", "screen"));
 		}
 	}
 }

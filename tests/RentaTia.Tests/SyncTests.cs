@@ -60,7 +60,7 @@ namespace RentaTia.Tests
 			Assert.Equal("", File.ReadAllText(Path.Combine(data, "gamestate.txt")));
 		}
 
-		/// <summary>Job 23: the countdown and score; at the end "Game time is over", only the last location of the fixed route left, the upload area (off wifi it asks for wifi); a failed upload says so and stays; the upload sends the enhanced photo for its original and resets.</summary>
+		/// <summary>Job 23: the countdown and score; at the end "Game time is over", only the last location of the fixed route left, the upload area (off wifi it asks for wifi); a failed upload, or a photo that can't be opened, says so and stays; the upload sends the enhanced photo for its original and resets.</summary>
 		[Fact]
 		public void HeaderEndAndUpload()
 		{
@@ -80,6 +80,10 @@ namespace RentaTia.Tests
 			Assert.Contains("btnMediaUpload", failed[2]);
 			Assert.Contains("\"GameEnded\":true", File.ReadAllText(Path.Combine(data, "gamestate.txt")));
 			Organiser.Run("up");
+			using (File.Open(Path.Combine(data, "sdcard", "Pictures", "102", "202_small.jpg"), FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				Assert.Contains("Something went wrong during the upload", Run(data, "wait 1", "tap btnMediaUpload", "wait 9", "screen"));
+			}
 			Assert.Contains("TextView txtDl \"Load a game\"", Run(data, "wait 1", "tap btnMediaUpload", "wait 3", "screen"));
 			var received = Received(data);
 			Assert.Matches("photo loc 2 action 202 \\(\\d+ bytes of jpeg\\)", received);

@@ -254,6 +254,7 @@ namespace RentaTia
                     if (_nrLocIgnore <= 3) return;
                     _nrLocIgnore = 0;
                 }
+                else _nrLocIgnore = 0;
             }
 
             if (refGps == 1)
@@ -378,7 +379,7 @@ namespace RentaTia
                 }
                 catch (Exception ex)
                 {
-
+                    GameData = null;
                 }
             }
             else
@@ -1104,11 +1105,11 @@ namespace RentaTia
 
                         string phIcPath = SaveLoad.GetVideoPath(game.Settings.BackgroundHeaderImage);
                         string phIcFileName = game.Settings.BackgroundHeaderImage;
-                        var clientIc = new HttpClient()
+                        using var clientIc = new HttpClient()
                         {
                             Timeout = new TimeSpan(0,00,20)
                         };
-                        var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                        using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                         SaveLoad.SaveStream(phIcFileName, streamIc);
                         game.Settings.BackgroundHeaderImageFile = phIcPath;
@@ -1149,11 +1150,11 @@ namespace RentaTia
 
                         string phIcFileName = SaveLoad.GetVideoPath(game.Settings.BackgroundImage);
                         string phIcPath = game.Settings.BackgroundImage;
-                        var clientIc = new HttpClient()
+                        using var clientIc = new HttpClient()
                         {
                             Timeout = new TimeSpan(0, 0, 20)
                         };
-                        var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                        using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                         SaveLoad.SaveStream(phIcPath, streamIc);
                         game.Settings.BackgroundImageFile = phIcFileName;
@@ -1202,11 +1203,11 @@ namespace RentaTia
                             string filename = phIcPath.Split('/').Last();
                             if (!SaveLoad.CheckExists(filename))
                             {
-                                var clientIc = new HttpClient()
+                                using var clientIc = new HttpClient()
                                 {
                                     Timeout = new TimeSpan(0, 0, 20)
                                 };
-                                var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                                using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                                 SaveLoad.SaveStream(filename, streamIc);
                             }
@@ -1255,11 +1256,11 @@ namespace RentaTia
                             string filename = phIcPath.Split('/').Last();
                             if (!SaveLoad.CheckExists(filename))
                             {
-                                var clientIc = new HttpClient()
+                                using var clientIc = new HttpClient()
                                 {
                                     Timeout = new TimeSpan(0, 0, 20)
                                 };
-                                var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                                using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                                 SaveLoad.SaveStream(filename, streamIc);
                             }
@@ -1310,11 +1311,11 @@ namespace RentaTia
                                 SaveGameState();
                                 if (!SaveLoad.CheckExists(phIcFileName))
                                 {
-                                    var clientIc = new HttpClient()
+                                    using var clientIc = new HttpClient()
                                     {
                                         Timeout = new TimeSpan(0, 0, 20)
                                     };
-                                    var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                                    using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                                     SaveLoad.SaveStream(phIcFileName, streamIc);
                                 }
@@ -1367,11 +1368,11 @@ namespace RentaTia
                                 SaveGameState();
                                 if (!SaveLoad.CheckExists(loc.Icon))
                                 {
-                                    var clientIc = new HttpClient()
+                                    using var clientIc = new HttpClient()
                                     {
                                         Timeout = new TimeSpan(0, 0, 20)
                                     };
-                                    var streamIc = await clientIc.GetStreamAsync(clUrlIc);
+                                    using var streamIc = await clientIc.GetStreamAsync(clUrlIc);
 
                                     SaveLoad.SaveStream(loc.Icon, streamIc);
                                 }
@@ -1408,6 +1409,7 @@ namespace RentaTia
                 {
                     bool retry = true;
                     downloaded = true;
+                    nrRetries = 0;
                     while (retry)
                     {
                         try
@@ -1427,11 +1429,11 @@ namespace RentaTia
 
                                     if (!SaveLoad.CheckExists(action.Video.MediaUrl))
                                     {
-                                        var client = new HttpClient()
+                                        using var client = new HttpClient()
                                         {
                                             Timeout = new TimeSpan(0, 0, 20)
                                         };
-                                        var stream = await client.GetStreamAsync(vidUrl);
+                                        using var stream = await client.GetStreamAsync(vidUrl);
 
                                         SaveLoad.SaveStream(action.Video.MediaUrl, stream);
                                     }
@@ -1526,8 +1528,8 @@ namespace RentaTia
                 }
             }
 
-            thingsChanged = false;
-            return true;
+            if (saved) thingsChanged = false;
+            return saved;
         }
 
         public void SaveGameState()

@@ -174,6 +174,7 @@ namespace RentaTia
 
 		private void InitAudio()
 		{
+			if (_player != null) ResetAudio();
 			_recorder = new MediaRecorder();
 			_player = new MediaPlayer();
 			_player.Completion += (sender, e) => { _player.Reset(); };
@@ -261,7 +262,7 @@ namespace RentaTia
 				{
 					try
 					{
-						this.llMediaUpload.Visibility = ViewStates.Visible;
+						this.llMediaUpload.Visibility = ViewStates.Gone;
 					}
 					catch { }
 				});
@@ -379,14 +380,14 @@ namespace RentaTia
 									}
 									catch (Exception ex)
 									{
-
+										_uploadErrors++;
 									}
 									progBar.Progress++;
 								}
 							}
 						}
 					}
-					System.Threading.Thread.Sleep(2000);
+					if (_uploadErrors > 0) await Task.Delay(2000);
 				}
 				while (_uploadErrors > 0 && nrTries <= maxTries);
 
@@ -937,6 +938,8 @@ namespace RentaTia
 					catch { }
 				});
 			}
+			if (isClockUpdating) return;
+			isClockUpdating = true;
 			ThreadPool.QueueUserWorkItem(o =>
 			{
 				var locTime = this.headerText;
@@ -1108,6 +1111,7 @@ namespace RentaTia
 				{
 					this.messagesTab.SetIcon(Resource.Drawable.img18MessagesIconNew);
 					var p = MediaPlayer.Create(this, Resource.Raw.newmsg);
+					p.Completion += (sender, e) => p.Release();
 					p.Start();
 				}
 				catch (Exception ex)
@@ -1124,6 +1128,7 @@ namespace RentaTia
 				try
 				{
 					var p = MediaPlayer.Create(this, Resource.Raw.alarm);
+					p.Completion += (sender, e) => p.Release();
 					p.Start();
 				}
 				catch (Exception ex)
@@ -1181,6 +1186,7 @@ namespace RentaTia
 				var fileLength = new System.IO.FileInfo(fileName).Length;
 
 				var state = hubConnection.State;
+				if (state != ConnectionState.Connected) throw new InvalidOperationException("The hub is not connected");
 				var bytes = System.IO.File.ReadAllBytes(fileName);
 				var base64String = Convert.ToBase64String(bytes);
 
@@ -1191,6 +1197,7 @@ namespace RentaTia
 			{
 				ResetAudio();
 				InitAudio();
+				Toast.MakeText(this, "The message could not be sent", ToastLength.Short).Show();
 			}
 			finally
 			{
@@ -1525,11 +1532,14 @@ namespace RentaTia
 
 			try
 			{
+				hubConnection?.Stop(TimeSpan.Zero);
 				hubConnection = new HubConnection(GameService.GamePrefixUrl);
 				adminProxy = hubConnection.CreateHubProxy("AdminHub");
-				hubConnection.Start().Wait();
-				var chanId = "CC_" + GameService.Instance.GameData.Settings.GameId;
-				adminProxy.Invoke("LoginPtt", chanId, SaveLoad.GetDeviceId());
+				hubConnection.Start().ContinueWith(t =>
+				{
+					var chanId = "CC_" + GameService.Instance.GameData.Settings.GameId;
+					adminProxy.Invoke("LoginPtt", chanId, SaveLoad.GetDeviceId());
+				}, TaskContinuationOptions.OnlyOnRanToCompletion);
 			}
 			catch { }
 

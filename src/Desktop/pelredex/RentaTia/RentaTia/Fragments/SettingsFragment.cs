@@ -138,9 +138,12 @@ namespace RentaTia
 						{
 							try
 							{
-								DeleteMedia();
+								DeleteMedia().Wait();
 							}
-							catch { }
+							catch
+							{
+								MainActivity.Instance.ShowAlert("Not all media could be deleted.");
+							}
 						});
 						 
 					});
@@ -165,7 +168,7 @@ namespace RentaTia
 					alert.SetTitle("Enter PIN");
 					alert.SetPositiveButton("Login", (sndr, EventArgs) =>
 					{
-						if (input.Text == "5678")
+						if (input.Text == Resources.GetString(Resource.String.settingsPin))
 						{
 							llLogin.Visibility = ViewStates.Gone;
 							llSettings.Visibility = ViewStates.Visible;
@@ -378,7 +381,7 @@ namespace RentaTia
 									var filename = file.Split('/').Last();
 									var actionIdstr = filename.Split('.').First();
 									var enhancedFile = file.Replace(".jpg", "_enhance.jpg");
-									if (enhancedFile.EndsWith("*.jpg") && File.Exists(enhancedFile))
+									if (enhancedFile.EndsWith(".jpg") && files.Contains(enhancedFile))
 										continue;
 
 									using (var client = new HttpClient())
