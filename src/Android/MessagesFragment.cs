@@ -37,6 +37,22 @@ namespace RentaTia
 			MainActivity.Instance.NormalMessages ();
 		}
 
+		public override void OnCreate (Bundle savedInstanceState)
+		{
+			base.OnCreate (savedInstanceState);
+			GameService.Instance.OnMessagesUpdated -= MessagesUpdated;
+			GameService.Instance.OnMessagesUpdated += MessagesUpdated;
+			GameService.Instance.OnMessagesRenewed -= MessagesUpdated;
+			GameService.Instance.OnMessagesRenewed += MessagesUpdated;
+		}
+
+		public override void OnDestroy ()
+		{
+			base.OnDestroy ();
+			GameService.Instance.OnMessagesUpdated -= MessagesUpdated;
+			GameService.Instance.OnMessagesRenewed -= MessagesUpdated;
+		}
+
 		void MessagesUpdated ()
 		{
 			MainActivity.Instance.RunOnUiThread (() =>
@@ -146,8 +162,8 @@ namespace RentaTia
 				var sv = _view.FindViewById<ScrollView> (Resource.Id.svLocations);						
 				if (MainActivity.Instance.BackgroundImage != null)
 					sv.Background = MainActivity.Instance.BackgroundImage;								
-				MessagesUpdated ();
 			}
+			MessagesUpdated ();
 			return _view;
 		}
 	}

@@ -53,6 +53,8 @@ namespace RentaTia
 			catch (Exception ex)
 			{
 				var message = ex.Message;
+				Toast.MakeText(this, "This outsider could not be opened", ToastLength.Short).Show();
+				Finish();
 			}
 		}
 
@@ -144,6 +146,7 @@ namespace RentaTia
 									{
 										Finish();
 									});
+								alert.SetCancelable(false);
 								alert.Show();
 								GameService.Instance.GameData.Settings.Score += code.NrPoints;
 								GameService.Instance.GameData.Settings.NrJokers += code.NrJokers;
@@ -192,6 +195,7 @@ namespace RentaTia
 									{
 										Finish();
 									});
+								alert.SetCancelable(false);
 								alert.Show();
 								GameService.Instance.GameData.Settings.Score += code.NrPoints;
 								GameService.Instance.GameData.Settings.NrJokers += code.NrJokers;

@@ -78,7 +78,7 @@ namespace RentaTia
                 }
             }
 
-            if (haveImage) {
+            if (haveImage && img != null) {
 
                 float bmWidth = img.Width;
                 float bmHeight = img.Height;

@@ -27,6 +27,8 @@ namespace RentaTia
     Dictionary<string, BitmapDescriptor> markerBitmaps = new Dictionary<string, BitmapDescriptor>();
     Dictionary<string, BitmapDescriptor> markerBitmapsInRange = new Dictionary<string, BitmapDescriptor>();
     List<LocationMarker> locationMarkers = new List<LocationMarker>();
+    GameService.CcLocationsUpdatedHandler ccLocationUpdated;
+    GameService.LocationUpdatedHandler locationUpdated;
 
     public override void OnCreate(Bundle savedInstanceState)
     {
@@ -47,6 +49,8 @@ namespace RentaTia
     public override void OnDestroyView()
     {
       base.OnDestroyView();
+      GameService.Instance.OnCcLocationUpdated -= ccLocationUpdated;
+      GameService.Instance.OnLocationUpdated -= locationUpdated;
 
       if (mapFrag != null)
       {
@@ -90,7 +94,7 @@ namespace RentaTia
       gMap.SetOnMarkerClickListener(this);
       gMap.BuildingsEnabled = false;
 
-      GameService.Instance.OnCcLocationUpdated += () =>
+      GameService.Instance.OnCcLocationUpdated += ccLocationUpdated = () =>
       {
         MainActivity.Instance.RunOnUiThread(() =>
         {
@@ -101,7 +105,7 @@ namespace RentaTia
           catch { }
         });
       };
-      GameService.Instance.OnLocationUpdated += (Location location) =>
+      GameService.Instance.OnLocationUpdated += locationUpdated = (Location location) =>
       {
         if (GameService.Instance.GameData == null)
           return;
@@ -393,7 +397,7 @@ namespace RentaTia
           int res = -1;
           if (data == null && location.Icon.StartsWith("murderer"))
             res = Resource.Mipmap.murderer;
-          else
+          else if (data != null)
             res = data.ResourceId;
           if (res != -1)
           {
@@ -507,6 +511,7 @@ namespace RentaTia
               try
               {
                 MediaPlayer mp = MediaPlayer.Create(MainActivity.Instance, Resource.Raw.inrange);
+                mp.Completion += (sender, e) => mp.Release();
                 mp.Start();
               }
               catch { }

@@ -56,14 +56,7 @@ namespace RentaTia
 			this._locKind = 0;
 
 			GameService.Instance.OnLocationUpdated += GameService_Instance_OnLocationUpdated;
-			GameService.Instance.OnCcLocationUpdated += delegate {
-				MainActivity.Instance.RunOnUiThread(() =>
-				{
-					try {
-						this.UpdateLocations();
-					} catch {}
-				});
-			};
+			GameService.Instance.OnCcLocationUpdated += GameService_Instance_OnCcLocationUpdated;
 		}
 
 		public LocationsFragment()
@@ -74,14 +67,7 @@ namespace RentaTia
 			_locFragment = this;
 
 			GameService.Instance.OnLocationUpdated += GameService_Instance_OnLocationUpdated;
-			GameService.Instance.OnCcLocationUpdated += delegate {
-				MainActivity.Instance.RunOnUiThread(() =>
-				{
-					try {
-						this.UpdateLocations();
-					} catch {}
-				});
-			};
+			GameService.Instance.OnCcLocationUpdated += GameService_Instance_OnCcLocationUpdated;
 		}
 
 		public LocationsFragment(int kind)
@@ -93,19 +79,39 @@ namespace RentaTia
 			_locFragment = this;
 
 			GameService.Instance.OnLocationUpdated += GameService_Instance_OnLocationUpdated;
-			GameService.Instance.OnCcLocationUpdated += delegate {
-				MainActivity.Instance.RunOnUiThread(() =>
-				{
-					try {
-						this.UpdateLocations();
-					} catch {}
-				});
-			};
+			GameService.Instance.OnCcLocationUpdated += GameService_Instance_OnCcLocationUpdated;
 		}
 
 		private void GameService_Instance_OnLocationUpdated(Android.Locations.Location location)
 		{
 			this.UpdateLocationRows();
+		}
+
+		private void GameService_Instance_OnCcLocationUpdated()
+		{
+			MainActivity.Instance.RunOnUiThread(() =>
+			{
+				try {
+					this.UpdateLocations();
+				} catch {}
+			});
+		}
+
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			GameService.Instance.OnLocationUpdated -= GameService_Instance_OnLocationUpdated;
+			GameService.Instance.OnLocationUpdated += GameService_Instance_OnLocationUpdated;
+			GameService.Instance.OnCcLocationUpdated -= GameService_Instance_OnCcLocationUpdated;
+			GameService.Instance.OnCcLocationUpdated += GameService_Instance_OnCcLocationUpdated;
+		}
+
+		public override void OnDestroy()
+		{
+			base.OnDestroy();
+			GameService.Instance.OnLocationUpdated -= GameService_Instance_OnLocationUpdated;
+			GameService.Instance.OnCcLocationUpdated -= GameService_Instance_OnCcLocationUpdated;
+			this.initialLocations = false;
 		}
 
 		public override void OnResume()
@@ -576,8 +582,8 @@ namespace RentaTia
 							_svLocs.ScrollTo(0, index * lastRowHeight);
 						}
 					}
+					index++;
 				}
-				index++;
 			}
 
 			if (GameService.Instance.GameData.Outsiders != null)

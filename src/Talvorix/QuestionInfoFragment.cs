@@ -182,7 +182,7 @@ namespace RentaTia
 					{
 						try
 						{
-							// Query the image remotely, show an alert if the file is not accessible
+							// Query the image remotely, hide it if the file is not accessible
 							WebClient wc = new WebClient();
 							wc.DownloadDataCompleted += (sender, e) =>
 							{
@@ -192,7 +192,7 @@ namespace RentaTia
 									ActionActivity.Instance.RunOnUiThread(() => { _view.FindViewById<ImageView>(Resource.Id.imageViewQ).SetImageBitmap(bm); });
 									bmpWidth = bm.Width;
 								}
-								catch { }
+								catch { ActionActivity.Instance.RunOnUiThread(() => image.Visibility = ViewStates.Gone); }
 							};
 							wc.DownloadDataAsync(new Uri(_action.Video.File));
 							image.Visibility = ViewStates.Visible;
@@ -224,6 +224,7 @@ namespace RentaTia
 								mediaPlayer.Completion += (sendera, ea) =>
 								{
 									soundPlaying = false;
+									mediaPlayer.Release();
 								};
 							}
 							catch (Exception ex)
@@ -304,7 +305,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 
 							}
@@ -319,7 +320,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 							}
 							ShowQuestionResult(false, _action, GameService.Instance.GameData.Settings.ShowFeedback || !_action.Finished);
@@ -397,7 +398,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 
 							}
@@ -413,7 +414,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 							}
 							ShowQuestionResult(false, _action, GameService.Instance.GameData.Settings.ShowFeedback || !_action.Finished);

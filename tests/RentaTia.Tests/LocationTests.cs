@@ -89,7 +89,7 @@ namespace RentaTia.Tests
 			Assert.Contains("marker \"Team A\" at 52.373100,4.893190", screens[2]);
 		}
 
-		/// <summary>Job 7: a marker per location, the team's marker and circle, green in range with one in-range sound; a marker opens its location or outsider in range only.</summary>
+		/// <summary>Job 7: a marker per location, the team's marker and circle, green in range with one in-range sound; a marker opens its location or outsider in range only; an icon that can't be decoded leaves the row and the marker without it.</summary>
 		[Fact]
 		public void MapTab()
 		{
@@ -107,6 +107,15 @@ namespace RentaTia.Tests
 			Assert.Contains("location_name \"Capital\"", screens[4]);
 			Assert.Contains("marker \"Mister X\" at 52.374180,4.893780 green", screens[5]);
 			Assert.StartsWith("\nactivity RentaTia.OutsiderActivity", screens[6]);
+			var data = Demo();
+			var snap = Path.Combine(data, "bonus-tab.png");
+			var icon = Path.Combine(data, "bonus.png");
+			File.WriteAllText(icon, "not a picture");
+			var state = Path.Combine(data, "gamestate.txt");
+			File.WriteAllText(state, Regex.Replace(File.ReadAllText(state), "\"IconFile\":\"[^\"]*\"", "\"IconFile\":\"" + icon + "\""));
+			var broken = Run(data, "wait 1", "tab 1", "snap " + snap, "tab 2", "screen");
+			Assert.True(File.Exists(snap));
+			Assert.Contains("marker \"Bonus\" at", broken);
 		}
 
 		/// <summary>Job 17: the header's QR button opens the open location of a code; a done one's code and an unknown code say so.</summary>

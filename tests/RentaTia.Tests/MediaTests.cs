@@ -127,14 +127,14 @@ namespace RentaTia.Tests
 			Assert.Contains("qrcode loc 10 action 112 SKIPPED", Received(data));
 		}
 
-		/// <summary>Job 19: the photo of the outsider, then a wrong typed code and a wrong scanned one; the right code, typed in other case, gives its points and joker.</summary>
+		/// <summary>Job 19: the photo of the outsider, then a wrong typed code and a wrong scanned one; the right code, typed in other case, gives its points and joker, once.</summary>
 		[Fact]
 		public void Outsider()
 		{
 			var data = Demo();
 			var s = Screens(data, Open("52.37418 4.89378", "Mister X").Prepend("tab 1").ToArray(), new[] { Scene(Teal), "tap button1", "tap btnTakePicture", "tap btnOk", "screen",
 				"tap photoView", "type EditText MRX-99", "tap Check code", "screen", "tap OK", Qr("DEMO1-QR7"), "tap nfcView", "screen", "tap OK",
-				"tap photoView", "type EditText mrx-42", "tap Check code", "screen", "tap OK", "tab 0", "screen" });
+				"tap photoView", "type EditText mrx-42", "tap Check code", "screen", "back", "tap photoView", "type EditText mrx-42", "tap Check code", "tap OK", "tab 0", "screen" });
 			Assert.Contains("tvDone \"Foto gemaakt.", s[1]);
 			Assert.Contains("ImageView nfcView src qrbutton clickable", s[1]);
 			Assert.Contains("This code is not correct. Please try again.", s[2]);

@@ -16,7 +16,7 @@ namespace RentaTia
         View _view;
         LayoutInflater _inflater;
         ViewGroup _container;
-        static CcAction _action;
+        CcAction _action;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -27,6 +27,8 @@ namespace RentaTia
         {
             _action = action;
         }
+
+        public WebFragment() { }
 
         private void CreateHtml()
         {

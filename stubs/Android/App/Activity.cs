@@ -163,6 +163,7 @@ namespace Android.App
 		public int Id { get; internal set; }
 		public bool IsAdded => Activity != null;
 		public Android.Content.Res.Resources Resources => Activity.Resources;
+		public Bundle Arguments { get; set; }
 
 		public virtual void OnAttach(Activity activity) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }

@@ -24,7 +24,7 @@ namespace RentaTia
 		View _view;
 		LayoutInflater _inflater;
 		ViewGroup _container;
-		static CcAction _action;
+		CcAction _action;
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
@@ -35,6 +35,8 @@ namespace RentaTia
 			_action = action;
 
 		}
+
+		public HtmlFragment() { }
 		private int CalculateScore(HtmlState state)
 		{
 			int score = 0;
@@ -80,17 +82,20 @@ namespace RentaTia
 
 			GameService.Instance.SaveGameState();
 			if (state.finished) ActionActivity.Instance.UpdateLocation();
-			try
+			ActionActivity.Instance.RunOnUiThread(() =>
 			{
-				var sv = _view.FindViewById<ScrollView>(Resource.Id.correctContainer);
-				var wv = _view.FindViewById<WebView>(Resource.Id.webView);
-				wv.ScrollTo(0, 0);
-				sv.ScrollTo(0, 0);
-			}
-			catch
-			{
-				//alles oke
-			}
+				try
+				{
+					var sv = _view.FindViewById<ScrollView>(Resource.Id.correctContainer);
+					var wv = _view.FindViewById<WebView>(Resource.Id.webView);
+					wv.ScrollTo(0, 0);
+					sv.ScrollTo(0, 0);
+				}
+				catch
+				{
+					//alles oke
+				}
+			});
 		
 
 		}
@@ -124,7 +129,8 @@ namespace RentaTia
 					if (!string.IsNullOrEmpty(_action.AnswerGiven))
 					{
 
-						var state = EscapeJs(_action.AnswerGiven).Replace("|correctCode|", _action.Answers.FirstOrDefault(a=> a.Correct).Answer);
+						var correctCode = JsonConvert.ToString(_action.Answers.FirstOrDefault(a=> a.Correct)?.Answer ?? "");
+						var state = EscapeJs(_action.AnswerGiven).Replace("|correctCode|", EscapeJs(correctCode.Substring(1, correctCode.Length - 2)));
 						var genState = GameService.Instance.GameData.Settings.GenState != null ? GameService.Instance.GameData.Settings.GenState : "{}";
 						genState = EscapeJs(genState);
 						var js = "update('" + state + "', '"+genState+"');";
@@ -148,7 +154,7 @@ namespace RentaTia
 						{
 							var state = new HtmlState();
 							state.initialized = true;
-							state.correctCode = _action.Answers.FirstOrDefault(a => a.Correct).Answer;
+							state.correctCode = _action.Answers.FirstOrDefault(a => a.Correct)?.Answer;
 							var stateString = Json.Serialize<HtmlState>(state);
 				
 							stateString = EscapeJs(stateString);

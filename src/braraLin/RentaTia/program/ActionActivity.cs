@@ -24,7 +24,7 @@ namespace RentaTia
         private CcLocation _location;
         private String _qrcode;
         private Android.App.Fragment _oldFragment;
-        private static bool timerRunning;
+        private bool timerRunning;
         public static ActionActivity Instance { get { return _instance; } }
         public static Context Context { get; set; }
 
@@ -80,6 +80,8 @@ namespace RentaTia
             catch(Exception ex)
             {
                 var msg = ex.Message;
+                Toast.MakeText(this, "This location could not be opened", ToastLength.Short).Show();
+                Finish();
             }
         }
 
@@ -104,6 +106,8 @@ namespace RentaTia
 
         public async void StartTimer()
         {
+            if (timerRunning) return;
+            timerRunning = true;
             ThreadPool.QueueUserWorkItem((o) => {
                 var locTime = FindViewById<TextView>(Resource.Id.timeView);
 

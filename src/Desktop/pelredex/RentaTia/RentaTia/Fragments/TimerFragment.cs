@@ -3,6 +3,7 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using System;
+using System.Linq;
 using Android.Graphics;
 
 namespace RentaTia
@@ -15,13 +16,18 @@ namespace RentaTia
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
-			
+			if (_location == null)
+				_location = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.Id == Arguments.GetString("locid"));
 		}
 
 		public TimerFragment (CcLocation location)
 		{
 			_location = location;
+			Arguments = new Bundle();
+			Arguments.PutString("locid", location.Id);
 		}
+
+		public TimerFragment() { }
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
