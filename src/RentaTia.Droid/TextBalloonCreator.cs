@@ -24,11 +24,11 @@ namespace RentaTia
             topWidth *= delta;
             topHeight *= delta;
 
-            var image1 =BitmapFactory.DecodeByteArray (imageBackground, 0, imageBackground.Length);
-            var image2 =BitmapFactory.DecodeByteArray (imageTop, 0, imageTop.Length);
+            using var image1 =BitmapFactory.DecodeByteArray (imageBackground, 0, imageBackground.Length);
+            using var image2 =BitmapFactory.DecodeByteArray (imageTop, 0, imageTop.Length);
 
-            Bitmap resized = Bitmap.CreateScaledBitmap (image1, Convert.ToInt32 (bgWidth), Convert.ToInt32 (bgHeight), false);
-            var empty = resized.Copy (Bitmap.Config.Argb8888, true);
+            using Bitmap resized = Bitmap.CreateScaledBitmap (image1, Convert.ToInt32 (bgWidth), Convert.ToInt32 (bgHeight), false);
+            using var empty = resized.Copy (Bitmap.Config.Argb8888, true);
 
             Canvas canvas = new Canvas(empty);
 

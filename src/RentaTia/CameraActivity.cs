@@ -266,7 +266,12 @@ namespace RentaTia
 
         public void OnSurfaceTextureAvailable(SurfaceTexture surface, int w, int h)
         {
-            InitCamera(surface);
+            if (!InitCamera(surface))
+            {
+                StopCamera();
+                Toast.MakeText(this, "The camera could not be opened", ToastLength.Short).Show();
+                Finish();
+            }
         }
 
         public bool OnSurfaceTextureDestroyed(SurfaceTexture surface)
@@ -347,11 +352,11 @@ namespace RentaTia
                 var parameters = _camera.GetParameters();
                 if (on)
                 {
-                    parameters.FlashMode = Android.Hardware.Camera.Parameters.FlashModeOff;
+                    parameters.FlashMode = Android.Hardware.Camera.Parameters.FlashModeTorch;
                 }
                 else
                 {
-                    parameters.FlashMode = Android.Hardware.Camera.Parameters.FlashModeTorch;
+                    parameters.FlashMode = Android.Hardware.Camera.Parameters.FlashModeOff;
                 }
                 _camera.SetParameters(parameters);
             }
@@ -368,7 +373,7 @@ namespace RentaTia
             try
             {
                 var parameters = _camera.GetParameters();
-                flashOn = parameters.FlashMode != Android.Hardware.Camera.Parameters.FlashModeOff;
+                flashOn = parameters.FlashMode == Android.Hardware.Camera.Parameters.FlashModeOff;
                 SetFlash(flashOn);
             }
             catch
@@ -484,7 +489,7 @@ namespace RentaTia
 
             if (returnedBitmap != null)
             {
-                FileStream writer = new FileStream(smallPhotoPath, FileMode.Create);
+                using FileStream writer = new FileStream(smallPhotoPath, FileMode.Create);
                 returnedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 95, writer);
                 writer.Close();
             }

@@ -163,6 +163,9 @@ namespace RentaTia
             catch (Exception ee)
             {
                 var ff = ee.Message;
+                btnTakePicture.Visibility = ViewStates.Visible;
+                btnStopPicture.Visibility = ViewStates.Gone;
+                Toast.MakeText(this, "The video could not be recorded", ToastLength.Short).Show();
             }
         }
 
@@ -211,9 +214,10 @@ namespace RentaTia
 
         private void StartCameraPreview()
         {
+            _camera?.Release();
             _camera = global::Android.Hardware.Camera.Open();
             Thread.Sleep(1000);
-            var parameters = _camera.GetParameters();
+            var parameters = _camera?.GetParameters();
             if (_camera != null && _holder != null)
             {
                 if (parameters.SupportedFocusModes.Contains(global::Android.Hardware.Camera.Parameters.FocusModeContinuousPicture))
@@ -245,6 +249,15 @@ namespace RentaTia
 
         public void SurfaceDestroyed(ISurfaceHolder holder)
         {
+            _camera?.Release();
+            _camera = null;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            _timer?.Stop();
+            _mediaRecorder.Release();
         }
 
         int maxDuration;

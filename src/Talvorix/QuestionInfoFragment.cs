@@ -176,7 +176,7 @@ namespace RentaTia
 						Bitmap bitmap = BitmapFactory.DecodeFile(_action.Video.File);
 						image.SetImageBitmap(bitmap);
 						image.Visibility = ViewStates.Visible;
-						bmpWidth = bitmap.Width;
+						bmpWidth = bitmap?.Width ?? 0;
 					}
 					else
 					{

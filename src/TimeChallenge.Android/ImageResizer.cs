@@ -68,7 +68,7 @@ namespace RentaTia
                         }
                         else
                         {
-                            if (rotation == 0 && res.Height > res.Width)
+                            if (rotation <= 1 && res.Height > res.Width)
                             { //portrait
                                 output.isPortrait = true;
                             }
@@ -78,7 +78,9 @@ namespace RentaTia
                     catch (Exception ex)
                     {
                         _ = ex.Message;
+                        throw;
                     }
+                    if (bmp != res) res.Recycle();
                 }
 
 				var outStream = new MemoryStream ();

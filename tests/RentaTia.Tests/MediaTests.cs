@@ -107,7 +107,7 @@ namespace RentaTia.Tests
 			Assert.NotEqual(frames[1], frames[2]);
 		}
 
-		/// <summary>Job 16: no code or another code is wrong; the location's code finishes it with its points; skip asks, and marks it SKIPPED without points.</summary>
+		/// <summary>Job 16: no code or another code is wrong; the location's code finishes it with its points; skip asks, and marks it SKIPPED without points; an image of the action that is missing is left out.</summary>
 		[Fact]
 		public void QrAction()
 		{
@@ -120,6 +120,8 @@ namespace RentaTia.Tests
 			Assert.Contains("ActionActivity went under the dialog \"Goed gedaan!\n\nWell done!\"", s[2]);
 			Assert.Contains("txtScore \"Score : 15\"", s[3]);
 			var data = Demo();
+			var state = Path.Combine(data, "gamestate.txt");
+			File.WriteAllText(state, Regex.Replace(File.ReadAllText(state), "(\"Id\":112,[^{]*?\"Video\":)null", "$1{\"MediaUrl\":\"lamp.jpg\",\"File\":\"" + Path.Combine(data, "lamp.jpg") + "\"}"));
 			var skip = Screens(data, Open("52.37382 4.89319", "QR code"), new[] { "tap imgSkip", "screen", "tap Keep looking", "screen", "tap imgSkip", "tap OK", "wait 6", "screen" });
 			Assert.Contains("Skip this location?", skip[1]);
 			Assert.Contains("ImageView imgSkip src skipbutton clickable", skip[2]);
@@ -147,19 +149,21 @@ namespace RentaTia.Tests
 			Assert.Equal((720, 1280, true), Image(Picture(data, "outsider_1_small.jpg"), 360, 640, Teal));
 		}
 
-		/// <summary>Jobs 13 and 15: backing out of the camera brings the photo button back and writes nothing; a video stopped early can be retried (its file goes) or left without points.</summary>
+		/// <summary>Jobs 13 and 15: backing out of the camera brings the photo button back and writes nothing; a video stopped early can be retried (its file goes) or left without points, also while recording, and the camera is free again for the next photo.</summary>
 		[Fact]
 		public void CancelAndRetry()
 		{
 			var data = Demo();
 			var s = Screens(data, Open("52.37346 4.89437", "Team photo"), new[] { "tap imgTakePhoto", "back", "screen", "back" },
-				Open("52.37382 4.8926", "Video"), new[] { "tap imgTakePhoto", "tap btnTakePicture", "wait 1", "tap btnStopPicture", "screen", "tap btnRetry", "screen", "back", "screen" });
+				Open("52.37382 4.8926", "Video"), new[] { "tap imgTakePhoto", "tap btnTakePicture", "wait 1", "tap btnStopPicture", "screen", "tap btnRetry", "screen", "tap btnTakePicture", "back", "screen", "back", "wait 5" },
+				Open("52.37346 4.89437", "Team photo"), new[] { "tap imgTakePhoto", "screen" });
 			Assert.Contains("activity RentaTia.ActionActivity", s[1]);
 			Assert.Contains("ImageView imgTakePhoto src photobuttonpng clickable", s[1]);
 			Assert.Matches("TextView txtTime \"\\d / 5\"", s[2]);
 			Assert.Contains("Button btnRetry \"Retry\"", s[2]);
 			Assert.Contains("ImageButton btnTakePicture", s[3]);
 			Assert.Contains("ImageView imgTakePhoto src moviebutton clickable", s[4]);
+			Assert.Contains("TextureView textureView camera 0 preview", s[5]);
 			Assert.False(File.Exists(Picture(data, "110.jpg")));
 			Assert.False(File.Exists(Picture(data, "111.mp4")));
 		}

@@ -87,7 +87,7 @@ namespace RentaTia
 					{
 						var path = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
 
-						FileStream fs = new FileStream(photoImagePath.Replace("_small","_enhance"), FileMode.Create);
+						using FileStream fs = new FileStream(photoImagePath.Replace("_small","_enhance"), FileMode.Create);
 						relPhoto.GetDrawingCache(true).Compress(Bitmap.CompressFormat.Jpeg, 100, fs);   //quality being 0 - 100
 						fs.Close();
 					}catch(Exception ex)

@@ -106,7 +106,7 @@ namespace RentaTia
 						bool imgScaleSet = false;
 						_view.ViewTreeObserver.GlobalLayout += (sender, args) =>
 						{
-							if (!imgScaleSet)
+							if (!imgScaleSet && imgBmp != null)
 							{
 								imgScaleSet = true;
 
@@ -140,6 +140,7 @@ namespace RentaTia
 								Player.Completion += delegate (object sendera, EventArgs ea)
 								{
 									soundPlaying = false;
+									Player.Release();
 								};
 							}
 							catch (Exception ex)

@@ -140,7 +140,7 @@ namespace RentaTia
 					bool imgScaleSet = false;
 					_view.ViewTreeObserver.GlobalLayout += (sender, args) =>
 					{
-						if (!imgScaleSet)
+						if (!imgScaleSet && imgBmp != null)
 						{
 							imgScaleSet = true;
 

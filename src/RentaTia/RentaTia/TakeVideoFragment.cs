@@ -111,7 +111,7 @@ namespace RentaTia
 						bool imgScaleSet = false;
 						_view.ViewTreeObserver.GlobalLayout += (sender, args) =>
 						{
-							if (!imgScaleSet)
+							if (!imgScaleSet && imgBmp != null)
 							{
 								imgScaleSet = true;
 
@@ -145,6 +145,7 @@ namespace RentaTia
 								Player.Completion += delegate (object sendera, EventArgs ea)
 								{
 									soundPlaying = false;
+									Player.Release();
 								};
 							}
 							catch (Exception ex)
@@ -203,14 +204,14 @@ namespace RentaTia
 						try
 						{
 							media.SetDataSource(_photoPath);
-							var phototime = TakeVideoFragment._action.VideoDuration * 1000000 / 3;
+							var phototime = (TakeVideoFragment._action.VideoDuration > 0 ? TakeVideoFragment._action.VideoDuration * 1000000L : long.Parse(media.ExtractMetadata(MetadataKey.Duration)) * 1000) / 3;
 							for (long i = 0; i < 3; i++)
 							{
 								try
 								{
 									var photoPath = _photoPath.Replace(".mp4", "_" + (i + 1) + ".jpg");
 									Bitmap bitmap = media.GetFrameAtTime(phototime / 2 + phototime * i, Option.ClosestSync);
-									var stream = new System.IO.FileStream(photoPath, System.IO.FileMode.Create);
+									using var stream = new System.IO.FileStream(photoPath, System.IO.FileMode.Create);
 									bitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, stream);
 									stream.Close();
 

@@ -106,10 +106,15 @@ namespace Android.Hardware
 
 		public static int NumberOfCameras => 2;
 		public static Camera Open() => Open(0);
+		/// <summary>Opens a camera; one that another holds and has not released is busy, as on a phone.</summary>
 		public static Camera Open(int cameraId)
 		{
 			var camera = new Camera(cameraId);
-			lock (open) open.Add(camera);
+			lock (open)
+			{
+				if (open.Any(c => c.id == cameraId)) throw new Exception("Fail to connect to camera service");
+				open.Add(camera);
+			}
 			return camera;
 		}
 

@@ -254,8 +254,12 @@ namespace Android.Media
 			return frame == null ? null : BitmapFactory.DecodeByteArray(frame, 0, frame.Length);
 		}
 
+		public string ExtractMetadata(MetadataKey keyCode) => keyCode == MetadataKey.Duration ? video?.length.ToString() : null;
+
 		public void Release() => video = null;
 	}
+
+	public enum MetadataKey { Duration = 9 }
 }
 
 namespace Android.Media.Effect
