@@ -42,7 +42,7 @@ namespace RentaTia.Tests
 			return dir;
 		}
 
-		/// <summary>Types the commands into the phone, one a line, until they end; returns what it printed. "server …" is the organiser's command, given once the phone has begun the command before it.</summary>
+		/// <summary>Types the commands into the phone, one a line, until they end; returns what it printed. "server …" is the organiser's command, given once the phone has begun the command before it; "until …" holds the next commands until the server has received that from this phone.</summary>
 		public static string Run(string data, params string[] commands)
 		{
 			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\" --data \"" + data + "\"")
@@ -71,6 +71,11 @@ namespace RentaTia.Tests
 				{
 					SpinWait.SpinUntil(() => Volatile.Read(ref begun) >= typed, 60000);
 					Organiser.Run(c.Substring(7));
+					continue;
+				}
+				if (c.StartsWith("until "))
+				{
+					SpinWait.SpinUntil(() => Volatile.Read(ref begun) >= typed && Received(data).Contains(c.Substring(6)), 60000);
 					continue;
 				}
 				p.StandardInput.WriteLine(c);

@@ -17,7 +17,7 @@ namespace RentaTia.Tests
 			var two = Path.Combine(data, "two.3gpp");
 			File.WriteAllText(one, "first message");
 			File.WriteAllText(two, "second, longer message");
-			Run(data, "wait 1", "mic " + one, "touch btnMic down", "touch btnMic up", "mic " + two, "touch btnMic down", "touch btnMic up", "wait 1");
+			Run(data, "wait 1", "until pttlogin CC_101", "mic " + one, "touch btnMic down", "touch btnMic up", "mic " + two, "touch btnMic down", "touch btnMic up", "wait 1");
 			var received = Received(data);
 			Assert.Contains("pttlogin CC_101", received);
 			Assert.Contains("ptt CC_101 (13 bytes)", received);
