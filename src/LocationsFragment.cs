@@ -169,7 +169,7 @@ namespace RentaTia
 								return;
 							}
 
-							if (loc.CurrentLocation || ((!GameService.Instance.GameData.Settings.FixedOrder && !loc.Done) || loc.LocationKind == 1 && !loc.Done))
+							if (loc.CurrentLocation || ((!GameService.Instance.GameData.Settings.FixedOrder && !loc.Done) || loc.LocationKind == LocationKind.Bonus && !loc.Done))
 							{
 								bool canOpen = true;
 
@@ -364,7 +364,7 @@ namespace RentaTia
 						tvTitle.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
 						tvTitle.SetTextSize(Android.Util.ComplexUnitType.Dip, 20);
 
-						if (loc.LocationKind == 0)
+						if (loc.LocationKind == LocationKind.Normal)
 						{
 							this._locationHeader = ll;
 						}
@@ -417,7 +417,7 @@ namespace RentaTia
 						var tvNavOutsiderDistance = (TextView)ll.FindViewById(Resource.Id.tvNavOutsiderTitle);
 						var tvNavOutsiderTitle = (TextView)ll.FindViewById(Resource.Id.tvNavOutsiderTitlex);
 
-						var locLoc = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.LocationKind == 2 && l.Id == "outsider" + outsider.Id);
+						var locLoc = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.LocationKind == LocationKind.Outsider && l.Id == "outsider" + outsider.Id);
 						if (locLoc != null)
 						{
 							locLocation.Location = locLoc;
@@ -574,7 +574,7 @@ namespace RentaTia
 						lastRowHeight = view.Height;
 					}
 
-					if (loc.CurrentLocation || ((!GameService.Instance.GameData.Settings.FixedOrder && !loc.Done) || loc.LocationKind == 1 && !loc.Done))
+					if (loc.CurrentLocation || ((!GameService.Instance.GameData.Settings.FixedOrder && !loc.Done) || loc.LocationKind == LocationKind.Bonus && !loc.Done))
 					{
 						view.SetBackgroundResource(Resource.Drawable.gradiant_gray_border_topsel);
 						if ((!fromLocationUpdate && lastRowHeight > 0 && GameService.Instance.GameData.Settings.FixedOrder))
@@ -613,7 +613,7 @@ namespace RentaTia
 							view.SetBackgroundResource(Resource.Drawable.gradiant_gray_border_topsel);
 						}
 
-						var locLoc = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.LocationKind == 2 && l.Id == "outsider" + outsider.Id);
+						var locLoc = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.LocationKind == LocationKind.Outsider && l.Id == "outsider" + outsider.Id);
 						if (locLoc != null)
 						{
 							if (GameService.Instance.GameData.Settings.UsesGps && GameService.Instance.LastLocation != null)
