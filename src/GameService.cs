@@ -219,7 +219,7 @@ namespace RentaTia
 
             LocationManager lm = (LocationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.LocationService);
 
-            bool statusOfGPS = lm.IsProviderEnabled("gps");
+            bool statusOfGPS = lm.IsProviderEnabled(LocationManager.GpsProvider);
         }
 
         public void OnConnectionFailed(Android.Gms.Common.ConnectionResult result)
@@ -244,7 +244,7 @@ namespace RentaTia
 
         public void OnLocationChanged(Android.Locations.Location location)
         {
-            int refGps = MainActivity.Instance.preferences.GetInt("mockgps", 0);
+            int mockGps = MainActivity.Instance.preferences.GetInt("mockgps", 0);
 
             if (LastLocation != null)
             {
@@ -257,7 +257,7 @@ namespace RentaTia
                 else _nrLocIgnore = 0;
             }
 
-            if (refGps == 1)
+            if (mockGps == 1)
             {
                 if (location.HasAccuracy)
                 {
@@ -415,7 +415,7 @@ namespace RentaTia
         {
             if (GameData != null)
             {
-                var loc = GameData.Locations.Where(l => l.LocationKind == 0).FirstOrDefault();
+                var loc = GameData.Locations.Where(l => l.LocationKind == LocationKind.Normal).FirstOrDefault();
                 loc.CurrentLocation = true;
             }
         }
@@ -582,12 +582,9 @@ namespace RentaTia
                             foreach (var action in l.Actions.Where(a => (a.Finished || a.NrTriesUsed > 0) && (!a.Sent || !a.DataSent)))
                             {
                                 string xmlString = "";
-                                string type;
                                 string photoStr = "";
 
-                                type = action.Type;
-
-                                switch (type)
+                                switch (action.Type)
                                 {
                                     case "Info":
                                     case "Question":
@@ -647,7 +644,7 @@ namespace RentaTia
                                         {
                                             photoStr = "";
 
-                                            if (GameData.Settings.SyncPhotos == 1 || l.LocationKind == 1)
+                                            if (GameData.Settings.SyncPhotos == 1 || l.LocationKind == LocationKind.Bonus)
                                             {
                                                 if (action.NrRetries < 6)
                                                 {
@@ -751,7 +748,7 @@ namespace RentaTia
                                                         SaveLoad.CreatePhotoDir(GameData.Settings.GameId),
                                                         action.Id + "_" + i + ".jpg");
 
-                                                    if (GameData.Settings.SyncPhotos == 1 || l.LocationKind == 1)
+                                                    if (GameData.Settings.SyncPhotos == 1 || l.LocationKind == LocationKind.Bonus)
                                                     {
                                                         if (action.NrRetries < 6)
                                                         {
@@ -1513,7 +1510,7 @@ namespace RentaTia
                         break;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
                     nrTries++;
                 }

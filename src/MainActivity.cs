@@ -227,7 +227,7 @@ namespace RentaTia
 			LinearLayout header = (LinearLayout)FindViewById(Resource.Id.header);
 			if (BackgroundHeader != null)
 			{
-				header.Background = (BitmapDrawable)BackgroundHeader;
+				header.Background = BackgroundHeader;
 			}
 			else
             {
@@ -877,7 +877,7 @@ namespace RentaTia
 		{
 			if (GameService.Instance.GameData != null && GameService.Instance.GameData.Locations != null)
 			{
-				var hasBonusLocs = GameService.Instance.GameData.Locations.Any(l => l.LocationKind == 1);
+				var hasBonusLocs = GameService.Instance.GameData.Locations.Any(l => l.LocationKind == LocationKind.Bonus);
 				var hasOutsiders = GameService.Instance.GameData.Outsiders != null && GameService.Instance.GameData.Outsiders.Count > 0;
 				if (hasBonusLocs || hasOutsiders)
 				{
@@ -1152,8 +1152,7 @@ namespace RentaTia
 
 		public float DpiToPixels(float dpi)
 		{
-			var DisplayMetrics = Resources.DisplayMetrics;
-			return TypedValue.ApplyDimension(ComplexUnitType.Dip, dpi, DisplayMetrics);
+			return TypedValue.ApplyDimension(ComplexUnitType.Dip, dpi, Resources.DisplayMetrics);
 		}
 
 		public void SetQrVisibility(bool visible)
@@ -1322,7 +1321,7 @@ namespace RentaTia
 			{
 				if (bonusLocations == null)
 				{
-					this.bonusLocations = new LocationsFragment(1);
+					this.bonusLocations = new LocationsFragment(LocationKind.Bonus);
 				}
 				e.FragmentTransaction.Replace(Resource.Id.fragmentContainer, bonusLocations);
 			};
@@ -1507,7 +1506,7 @@ namespace RentaTia
 			}
 			try
 			{
-				var main = (LinearLayout)FindViewById(Resource.Id.header);
+				var header = (LinearLayout)FindViewById(Resource.Id.header);
 				if (GameService.Instance.GameData != null && !string.IsNullOrEmpty(GameService.Instance.GameData.Settings.BackgroundHeaderImageFile))
 				{
 					BackgroundHeader = new BitmapDrawable(BitmapFactory.DecodeFile(GameService.Instance.GameData.Settings.BackgroundHeaderImageFile));
@@ -1516,7 +1515,7 @@ namespace RentaTia
 				{
 					BackgroundHeader = new BitmapDrawable(BitmapFactory.DecodeResource(Application.Context.Resources, Resource.Drawable.shinytitle));
 				}
-				main.Background = BackgroundHeader;
+				header.Background = BackgroundHeader;
 				if (GameService.Instance.GameData != null && !string.IsNullOrEmpty(GameService.Instance.GameData.Settings.BackgroundImageFile))
 				{
 					BackgroundImage = new BitmapDrawable(BitmapFactory.DecodeFile(GameService.Instance.GameData.Settings.BackgroundImageFile));
