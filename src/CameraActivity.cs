@@ -147,19 +147,19 @@ namespace RentaTia
                     double h = Convert.ToDouble(prevSize.Height);
                     double XyL = w / h;
 
-                    RelativeLayout.LayoutParams rel_btn;
+                    RelativeLayout.LayoutParams photoLayoutParams;
                     if (deviceWidth == dWidth)
                     {
                         if (XyL > dXyL)
                         {
                             int rpH = Convert.ToInt32(dHeight * (dXyL / XyL));
-                            rel_btn = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.MatchParent, rpH);
+                            photoLayoutParams = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.MatchParent, rpH);
                         }
                         else
                         {
                             int rpW = Convert.ToInt32(dWidth * (XyL / dXyL));
-                            rel_btn = new RelativeLayout.LayoutParams(rpW, RelativeLayout.LayoutParams.MatchParent);
-                            rel_btn.LeftMargin = Convert.ToInt32((dWidth - rpW) / 2);
+                            photoLayoutParams = new RelativeLayout.LayoutParams(rpW, RelativeLayout.LayoutParams.MatchParent);
+                            photoLayoutParams.LeftMargin = Convert.ToInt32((dWidth - rpW) / 2);
                         }
                     }
                     else
@@ -167,17 +167,17 @@ namespace RentaTia
                         if (XyL > dXyL)
                         {
                             int rpW = Convert.ToInt32(dHeight * (dXyL / XyL));
-                            rel_btn = new RelativeLayout.LayoutParams(rpW, RelativeLayout.LayoutParams.MatchParent);
-                            rel_btn.LeftMargin = Convert.ToInt32((dHeight - rpW) / 2);
+                            photoLayoutParams = new RelativeLayout.LayoutParams(rpW, RelativeLayout.LayoutParams.MatchParent);
+                            photoLayoutParams.LeftMargin = Convert.ToInt32((dHeight - rpW) / 2);
                         }
                         else
                         {
                             int rpH = Convert.ToInt32(dWidth * (XyL / dXyL));
-                            rel_btn = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.MatchParent, rpH);
+                            photoLayoutParams = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.MatchParent, rpH);
                         }
                     }
                     RunOnUiThread(delegate () {
-                        relPhoto.LayoutParameters = rel_btn;
+                        relPhoto.LayoutParameters = photoLayoutParams;
                         relPhoto.RequestLayout();
                     });
                 }

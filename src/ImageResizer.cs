@@ -34,7 +34,7 @@ namespace RentaTia
                     newHeight = 768;
                 }
                 Android.Media.ExifInterface exif = new Android.Media.ExifInterface(imageFile);
-                int rotation = exif.GetAttributeInt(Android.Media.ExifInterface.TagOrientation, 1);
+                int rotation = exif.GetAttributeInt(Android.Media.ExifInterface.TagOrientation, Android.Media.ExifInterface.OrientationNormal);
 
                 int reqWidth = Convert.ToInt32(newHeight);
                 int reqHeight = Convert.ToInt32(newHeight * ratio);
@@ -48,19 +48,19 @@ namespace RentaTia
                     try
                     {
                         var mtx = new Matrix();
-                        if (rotation == 3)
+                        if (rotation == Android.Media.ExifInterface.OrientationRotate180)
                         { //landscape
 
                             mtx.PostRotate(180);
                             bmp = Bitmap.CreateBitmap(res, 0, 0, res.Width, res.Height, mtx, false);
                         }
-                        else if (rotation == 6)
+                        else if (rotation == Android.Media.ExifInterface.OrientationRotate90)
                         { //portrait
                             output.isPortrait = true;
                             mtx.PostRotate(90);
                             bmp = Bitmap.CreateBitmap(res, 0, 0, res.Width, res.Height, mtx, false);
                         }
-                        else if (rotation == 8)
+                        else if (rotation == Android.Media.ExifInterface.OrientationRotate270)
                         { // portrait
                             output.isPortrait = true;
                             mtx.PostRotate(270);
@@ -68,7 +68,7 @@ namespace RentaTia
                         }
                         else
                         {
-                            if (rotation <= 1 && res.Height > res.Width)
+                            if (rotation <= Android.Media.ExifInterface.OrientationNormal && res.Height > res.Width)
                             { //portrait
                                 output.isPortrait = true;
                             }

@@ -76,7 +76,7 @@ namespace RentaTia
 
 				btnCreate.Click += (object sender, EventArgs e) => 
 			{
-			 	var alert = new AlertDialog.Builder((Context)this).Create();
+			 	var alert = new AlertDialog.Builder(this).Create();
 				alert.SetTitle(TextService.GetTexts(Resource.String.pct,GameService.Instance.GameData.Settings.Languages));
 				alert.SetMessage (TextService.GetTexts(Resource.String.lastChanceMsg,GameService.Instance.GameData.Settings.Languages));
 			   alert.SetButton (TextService.GetTexts(Resource.String.yes,GameService.Instance.GameData.Settings.Languages), (snd, de) => 
@@ -285,7 +285,7 @@ namespace RentaTia
 			ImageResizer imgResizer = new ImageResizer ();
 			foreach (var textBalloon in balloons) 
 			{
-				ImageView img = new ImageView ((Context)context);
+				ImageView img = new ImageView (context);
 				BitmapFactory.Options options = new BitmapFactory.Options ()
 				{
 					InJustDecodeBounds = true
@@ -346,7 +346,7 @@ namespace RentaTia
 			adding = false;
 			foreach (var otherElement in otherElements) 
 			{
-				ImageView img = new ImageView ((Context)context);
+				ImageView img = new ImageView (context);
 				BitmapFactory.Options options = new BitmapFactory.Options ()
 				{
 					InJustDecodeBounds = true
@@ -390,7 +390,7 @@ namespace RentaTia
 
 			foreach (var otherElement in GameService.Instance.GameData.Settings.PhotoEnhanceImagesFiles) 
 			{
-				ImageView img = new ImageView ((Context)context);
+				ImageView img = new ImageView (context);
 				BitmapFactory.Options options = new BitmapFactory.Options ()
 				{
 					InJustDecodeBounds = true

@@ -39,8 +39,8 @@ namespace RentaTia
 				{
 					btnCamera.Visibility = ViewStates.Visible;
 					btnSkip.Visibility = ViewStates.Visible;
-					var textA = _view.FindViewById<TextView>(Resource.Id.textInstr);
-					textA.Visibility = ViewStates.Visible;
+					var textInstr = _view.FindViewById<TextView>(Resource.Id.textInstr);
+					textInstr.Visibility = ViewStates.Visible;
 				}
 			}
 
@@ -161,9 +161,9 @@ namespace RentaTia
 					{
 						videoShown = true;
 
-						var takePictureIntent = new Intent(Application.Context, typeof(VideoActivity));
-						takePictureIntent.PutExtra("videopath", _action.Video.File);
-						StartActivity(takePictureIntent);
+						var playVideoIntent = new Intent(Application.Context, typeof(VideoActivity));
+						playVideoIntent.PutExtra("videopath", _action.Video.File);
+						StartActivity(playVideoIntent);
 					};
 				}
 			}

@@ -37,9 +37,9 @@ namespace RentaTia
 				var btnCamera = _view.FindViewById<ImageView>(Resource.Id.imgTakePhoto);
 				if (videoShown)
 					btnCamera.Visibility = ViewStates.Visible;
-				var textA = _view.FindViewById<TextView>(Resource.Id.textInstr);
+				var textInstr = _view.FindViewById<TextView>(Resource.Id.textInstr);
 				if (videoShown)
-					textA.Visibility = ViewStates.Visible;
+					textInstr.Visibility = ViewStates.Visible;
 			}
 
 			base.OnResume();
@@ -162,9 +162,9 @@ namespace RentaTia
 					{
 						videoShown = true;
 
-						var takePictureIntent = new Intent(Application.Context, typeof(VideoActivity));
-						takePictureIntent.PutExtra("videopath", _action.Video.File);
-						StartActivity(takePictureIntent);
+						var playVideoIntent = new Intent(Application.Context, typeof(VideoActivity));
+						playVideoIntent.PutExtra("videopath", _action.Video.File);
+						StartActivity(playVideoIntent);
 					};
 				}
 			}

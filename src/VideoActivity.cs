@@ -50,9 +50,7 @@ namespace RentaTia
 		}
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
-			var itemId = item.ItemId;
-
-			switch (itemId)
+			switch (item.ItemId)
 			{
 				case Android.Resource.Id.Home:
 					Finish();

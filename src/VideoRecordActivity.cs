@@ -179,12 +179,12 @@ namespace RentaTia
         {
             RunOnUiThread(delegate ()
             {
-                string tt = "" + _timeElapsed;
+                string timeText = "" + _timeElapsed;
                 if (maxDuration > 0)
                 {
-                    tt += " / " + maxDuration;
+                    timeText += " / " + maxDuration;
                 }
-                txtTime.Text = tt;
+                txtTime.Text = timeText;
             });
         }
 
