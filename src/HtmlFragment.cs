@@ -135,7 +135,7 @@ namespace RentaTia
 						genState = EscapeJs(genState);
 						var js = "update('" + state + "', '"+genState+"');";
 
-						if ((int)Build.VERSION.SdkInt >= 19)
+						if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 						{
 							// In KitKat+ you should use the evaluateJavascript method
 							wvMsg.EvaluateJavascript(js, null);
@@ -162,7 +162,7 @@ namespace RentaTia
 							genState = EscapeJs(genState);
 							var js = "update('" + stateString + "', '" + genState + "');";
 
-							if ((int)Build.VERSION.SdkInt >= 19)
+							if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 							{
 								// In KitKat+ you should use the evaluateJavascript method
 								wvMsg.EvaluateJavascript(js, null);

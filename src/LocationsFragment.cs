@@ -53,7 +53,7 @@ namespace RentaTia
 
 			_locFragment = this;
 
-			this._locKind = 0;
+			this._locKind = LocationKind.Normal;
 
 			GameService.Instance.OnLocationUpdated += GameService_Instance_OnLocationUpdated;
 			GameService.Instance.OnCcLocationUpdated += GameService_Instance_OnCcLocationUpdated;
@@ -62,7 +62,7 @@ namespace RentaTia
 		public LocationsFragment()
 		{
 			this.title = TextService.GetTexts(Resource.String.tabMain, GameService.Instance.GameData.Settings.Languages);
-			this._locKind = 0;
+			this._locKind = LocationKind.Normal;
 
 			_locFragment = this;
 
@@ -142,8 +142,8 @@ namespace RentaTia
 
 				CcLocation separator = new CcLocation();
 				separator.IsSeparator = true;
-				separator.Name = this._locKind == 1 ? TextService.GetTexts(Resource.String.tabExtra, GameService.Instance.GameData.Settings.Languages) : TextService.GetTexts(Resource.String.tabMain, GameService.Instance.GameData.Settings.Languages);
-				separator.LocationKind = 0;
+				separator.Name = this._locKind == LocationKind.Bonus ? TextService.GetTexts(Resource.String.tabExtra, GameService.Instance.GameData.Settings.Languages) : TextService.GetTexts(Resource.String.tabMain, GameService.Instance.GameData.Settings.Languages);
+				separator.LocationKind = LocationKind.Normal;
 
 				var locations = GameService.Instance.GameData.Locations.Where(l => l.LocationKind == this._locKind && l.Visible).ToList();
 				if (locations.Any())
@@ -378,7 +378,7 @@ namespace RentaTia
 					locs.AddView(ln);
 				}
 
-				if (this._locKind == 1 && GameService.Instance.GameData.Outsiders != null && GameService.Instance.GameData.Outsiders.Count > 0)
+				if (this._locKind == LocationKind.Bonus && GameService.Instance.GameData.Outsiders != null && GameService.Instance.GameData.Outsiders.Count > 0)
 				{
 					View llOutsiderHeader = this._inflater.Inflate(Resource.Layout.section_item, this._container, false);
 
@@ -457,8 +457,8 @@ namespace RentaTia
 				return;
 			}
 
-			var questions = GameService.Instance.GameData.Locations.Any(l => !l.Done && !string.IsNullOrEmpty(l.QrCode));
-			MainActivity.Instance.SetQrVisibility(questions);
+			var hasOpenQrCodes = GameService.Instance.GameData.Locations.Any(l => !l.Done && !string.IsNullOrEmpty(l.QrCode));
+			MainActivity.Instance.SetQrVisibility(hasOpenQrCodes);
 
 			foreach (var loc in GameService.Instance.GameData.Locations.Where(l => l.LocationKind == this._locKind))
 			{
@@ -474,7 +474,7 @@ namespace RentaTia
 			if (this._locationHeader != null)
 			{
 				var ldJocker = (RelativeLayout)this._locationHeader.FindViewById(Resource.Id.ldJocker);
-				if (this._locKind == 0 && GameService.Instance.GameData.Settings.NrJokers > 0)
+				if (this._locKind == LocationKind.Normal && GameService.Instance.GameData.Settings.NrJokers > 0)
 				{
 					ldJocker.Visibility = ViewStates.Visible;
 					var tvJockers = (TextView)this._locationHeader.FindViewById(Resource.Id.tvJockers);
@@ -508,7 +508,7 @@ namespace RentaTia
 						((LinearLayout)view.FindViewById(Resource.Id.ldNavOutsiderLeft)).SetPadding(0, 0, ldActions.Width, 0);
 					}
 
-					if (this._locKind == 0 && GameService.Instance.GameData.Settings.NrJokers > 0 && loc.AvailableTime <= 0 && loc.LocationKind != 1 && !loc.JokerUsed && loc.Type != "extra_action" && loc.Type != "enter_location")
+					if (this._locKind == LocationKind.Normal && GameService.Instance.GameData.Settings.NrJokers > 0 && loc.AvailableTime <= 0 && loc.LocationKind != LocationKind.Bonus && !loc.JokerUsed && loc.Type != "extra_action" && loc.Type != "enter_location")
 					{
 						((ImageView)view.FindViewById(Resource.Id.imgJoker)).Visibility = ViewStates.Visible;
 					}
@@ -517,7 +517,7 @@ namespace RentaTia
 						((ImageView)view.FindViewById(Resource.Id.imgJoker)).Visibility = ViewStates.Gone;
 					}
 
-					if (GameService.Instance.GameData.Settings.FixedOrder && !loc.Done && loc.CurrentLocation && this._locKind == 0)
+					if (GameService.Instance.GameData.Settings.FixedOrder && !loc.Done && loc.CurrentLocation && this._locKind == LocationKind.Normal)
 					{
 						((ImageView)view.FindViewById(Resource.Id.imgSkip)).Visibility = ViewStates.Visible;
 					}

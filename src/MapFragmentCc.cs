@@ -145,7 +145,7 @@ namespace RentaTia
 
           circleOptions.InvokeRadius(GameService.Instance.GameData.Settings.ActionRadius);
           circleOptions.InvokeStrokeWidth(MainActivity.Instance.DpiToPixels(2));
-          circleOptions.InvokeStrokeColor((int)Color.Red);
+          circleOptions.InvokeStrokeColor(Color.Red);
           ownCircle = gMap.AddCircle(circleOptions);
         }
         ownMarker.Position = new LatLng(location.Latitude, location.Longitude);
@@ -193,7 +193,7 @@ namespace RentaTia
             if (location.Lat != 0 && location.Lon != 0)
             {
               //== at a fixed course a marker is shown only for the current location and in principle for all following ones
-              if (!GameService.Instance.GameData.Settings.FixedOrder || location.CurrentLocation || location.LocationKind > 0)
+              if (!GameService.Instance.GameData.Settings.FixedOrder || location.CurrentLocation || location.LocationKind > LocationKind.Normal)
               {
                 MarkerOptions markerOptions = new MarkerOptions();
                 markerOptions.SetPosition(new LatLng(location.Lat, location.Lon));
@@ -341,7 +341,7 @@ namespace RentaTia
           if ((loc.Lat == 0 || loc.Lon == 0 || loc.Done || !loc.Visible) && !(loc.Visible && loc.Done && loc.Actions.Any(a => a.Type == "Info")))
             continue;
           //== at a fixed course a marker is shown only for the current location and in principle for all following ones
-          if (!GameService.Instance.GameData.Settings.FixedOrder || loc.CurrentLocation || loc.LocationKind > 0)
+          if (!GameService.Instance.GameData.Settings.FixedOrder || loc.CurrentLocation || loc.LocationKind > LocationKind.Normal)
           {
             MarkerOptions markerOptions = new MarkerOptions();
             markerOptions.SetPosition(new LatLng(loc.Lat, loc.Lon));

@@ -22,8 +22,8 @@ namespace RentaTia
 		View _view;
 		LayoutInflater _inflater;
 		ViewGroup _container;
-		static MessagesFragment _locFragment;
-		public static MessagesFragment Instance { get {return _locFragment;} }
+		static MessagesFragment _messagesFragment;
+		public static MessagesFragment Instance { get {return _messagesFragment;} }
 		ScrollView _svLocs;
 		View _locationHeader;
 		int _locKind;
@@ -31,7 +31,7 @@ namespace RentaTia
 
 		public MessagesFragment () : base ()
 		{
-			_locFragment = this;
+			_messagesFragment = this;
 			GameService.Instance.OnMessagesUpdated += new GameService.MessagesUpdatedHandler (MessagesUpdated);
 			GameService.Instance.OnMessagesRenewed += new GameService.MessagesUpdatedHandler (MessagesUpdated);
 			MainActivity.Instance.NormalMessages ();
@@ -70,8 +70,8 @@ namespace RentaTia
 							tvHdr.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
 							tvHdr.SetTextSize (ComplexUnitType.Sp, 20);	
 							container.AddView (vHdr);
-							var row1 = CreateMessageRow (scoreMessage);
-							container.AddView (row1);
+							var scoreRow = CreateMessageRow (scoreMessage);
+							container.AddView (scoreRow);
 						}
 
 						var vHdr2 = _inflater.Inflate (Resource.Layout.LocationsHeader, _container, false);
@@ -80,19 +80,19 @@ namespace RentaTia
 						tvHdr2.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
 						tvHdr2.SetTextSize (ComplexUnitType.Sp, 20);	
 						container.AddView (vHdr2);
-						View vvv = null;
+						View lastRow = null;
 						foreach (var msg in GameService.Instance.GameData.Messages.Where(m => m.Id != -2).OrderByDescending(m => m.TimeToShow))
 						{
 							if (GameService.Instance.GameData.Settings.NowTime >= msg.TimeToShow)
 							{
 								var row = CreateMessageRow (msg);
-								vvv = row;
+								lastRow = row;
 								container.AddView (row);
 							}
 
 						}
-						if (vvv != null)
-							vvv.RequestFocus ();
+						if (lastRow != null)
+							lastRow.RequestFocus ();
 					}
 					catch (Exception ex)
 					{	

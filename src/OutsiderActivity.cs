@@ -128,7 +128,7 @@ namespace RentaTia
 						input.LayoutParameters = lp;
 						builder.SetView(input);
 						builder.SetTitle("Enter Code");
-						builder.SetPositiveButton("Check code", (sndr, EventArgs) => { 
+						builder.SetPositiveButton("Check code", (sndr, args) => { 
 							var code = _outsider.Codes.FirstOrDefault(c => c.Code.Trim().ToLower() == input.Text.Trim().ToLower());
 							bool codeFound = false;
 							if (code != null)

@@ -166,7 +166,7 @@ namespace RentaTia
 					alert.SetView(input);
                 
 					alert.SetTitle("Enter PIN");
-					alert.SetPositiveButton("Login", (sndr, EventArgs) =>
+					alert.SetPositiveButton("Login", (sndr, de) =>
 					{
 						if (input.Text == Resources.GetString(Resource.String.settingsPin))
 						{
@@ -289,28 +289,28 @@ namespace RentaTia
 			var count = Directory.EnumerateFiles(photodir, "*.*", SearchOption.AllDirectories).Count();
 			progBar.Max = count;
 
-            foreach (string videodir in Directory.EnumerateFiles(SaveLoad.GetVideoPath("")).ToList())
+            foreach (string videoFile in Directory.EnumerateFiles(SaveLoad.GetVideoPath("")).ToList())
             {
-                string file = videodir.Split('/').Last().ToLower(); ;
+                string file = videoFile.Split('/').Last().ToLower(); ;
                 if (file.EndsWith(".jpg") || file.EndsWith(".png") || file.EndsWith(".gif") ||
                         file.EndsWith(".m4v") || file.EndsWith(".mp3") || file.EndsWith(".mp4") || file.EndsWith(".avi"))
                 {  
-                    File.Delete(videodir);
+                    File.Delete(videoFile);
 					progBar.Progress++;
 
                 }
             }
 
-			foreach (string str in paths)
+			foreach (string gameDir in paths)
 			{
 				int gameId;
-				var isGameId = Int32.TryParse(str.Split('/').Last(), out gameId);
+				var isGameId = Int32.TryParse(gameDir.Split('/').Last(), out gameId);
 				if (isGameId)
 				{
 					//delete files
-					var files = Directory.EnumerateFiles(str).ToList();
+					var files = Directory.EnumerateFiles(gameDir).ToList();
 					if (files.Count == 0)
-						Directory.Delete(str);
+						Directory.Delete(gameDir);
 					else
 					{
 						foreach (string file in files.ToList())
@@ -324,7 +324,7 @@ namespace RentaTia
 							
 						}
 						
-						Directory.Delete(str);
+						Directory.Delete(gameDir);
 					}
 				}
 
@@ -361,16 +361,16 @@ namespace RentaTia
 				var count = Directory.EnumerateFiles(photodir, "*.*", SearchOption.AllDirectories).Count();
 				progBar.Max = count;
 
-				foreach (string str in paths)
+				foreach (string gameDir in paths)
 				{
-					var gameIdstr = str.Split('/').Last();
+					var gameIdstr = gameDir.Split('/').Last();
 					int gameId;
 					var isGameId = Int32.TryParse(gameIdstr, out gameId);
 					if (isGameId)
 					{
-						var files = Directory.EnumerateFiles(str).ToList();
+						var files = Directory.EnumerateFiles(gameDir).ToList();
 						if (files.Count == 0)
-							Directory.Delete(str);
+							Directory.Delete(gameDir);
 						else
 						{
 							foreach (string file in files.ToList())

@@ -32,8 +32,7 @@ namespace RentaTia
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 
-			View view = inflater.Inflate(Resource.Layout.layout_timer, container, false);
-			_view = view;
+			_view = inflater.Inflate(Resource.Layout.layout_timer, container, false);
 			var tvTimer = (TextView) _view.FindViewById(Resource.Id.tvTimer);
 			tvTimer.SetTypeface(Typeface.CreateFromAsset(Application.Context.Assets, MainActivity.Font), TypefaceStyle.Normal);
 			tvTimer.SetTextSize(Android.Util.ComplexUnitType.Dip, 20f);
