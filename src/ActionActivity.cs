@@ -66,8 +66,7 @@ namespace RentaTia
                 if (!String.IsNullOrEmpty(locationId))
                 {
                     var parentButton = FindViewById<Button>(Resource.Id.location_parent_button);
-                    var loc = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.Id == locationId);
-                    _location = loc;
+                    _location = GameService.Instance.GameData.Locations.FirstOrDefault(l => l.Id == locationId);
                     UpdateLocation();
                 }
 
@@ -434,9 +433,9 @@ namespace RentaTia
                         _oldFragment.Dispose();
                     }
                     _oldFragment = fragment;
-                    var transactionMultipleChoice = FragmentManager.BeginTransaction();
-                    transactionMultipleChoice.Replace(Resource.Id.fragment_container, fragment);
-                    transactionMultipleChoice.CommitAllowingStateLoss();
+                    var transaction = FragmentManager.BeginTransaction();
+                    transaction.Replace(Resource.Id.fragment_container, fragment);
+                    transaction.CommitAllowingStateLoss();
                 }
                 else
                 {

@@ -82,8 +82,8 @@ namespace RentaTia
 
                 float bmWidth = img.Width;
                 float bmHeight = img.Height;
-                float viewWidth = (float)(canvas.Width);
-                float viewHeight = (float)(canvas.Height);
+                float viewWidth = canvas.Width;
+                float viewHeight = canvas.Height;
 
                 float wRatio = bmWidth / viewWidth;
                 float hRatio = bmHeight / viewHeight;

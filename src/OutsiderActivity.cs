@@ -65,8 +65,7 @@ namespace RentaTia
 			var outsiderId = Intent.GetStringExtra ("locid");
 			if (!String.IsNullOrEmpty(outsiderId) && _outsider == null)
 			{
-				var newOutsider = GameService.Instance.GameData.Outsiders.FirstOrDefault (l => l.Id == outsiderId);
-				_outsider = newOutsider;
+				_outsider = GameService.Instance.GameData.Outsiders.FirstOrDefault (l => l.Id == outsiderId);
 			}
 
 

@@ -218,7 +218,7 @@ namespace RentaTia
 						{
 							try
 							{
-								Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)ActionActivity.Instance, Android.Net.Uri.Parse(_action.Video.File));
+								Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create(ActionActivity.Instance, Android.Net.Uri.Parse(_action.Video.File));
 								soundPlaying = true;
 								mediaPlayer.Start();
 								mediaPlayer.Completion += (sendera, ea) =>
@@ -305,7 +305,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create(MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 
 							}
@@ -320,7 +320,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create(MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 							}
 							ShowQuestionResult(false, _action, GameService.Instance.GameData.Settings.ShowFeedback || !_action.Finished);
@@ -341,7 +341,7 @@ namespace RentaTia
 						_action.Sent = false;
 
 
-						InputMethodManager inputManager = (InputMethodManager)((Android.Content.Context)ActionActivity.Instance).GetSystemService(Android.Content.Context.InputMethodService);
+						InputMethodManager inputManager = (InputMethodManager)ActionActivity.Instance.GetSystemService(Android.Content.Context.InputMethodService);
 						inputManager.HideSoftInputFromWindow(ActionActivity.Instance.CurrentFocus.WindowToken, HideSoftInputFlags.NotAlways);
 						// as we just need our Answer here, we only need to retrieve the first one
 						var correctAnswer = _action.Answers.First(f => f.Correct).Answer.Trim().ToLower().Replace(" ", "");
@@ -398,7 +398,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create(MainActivity.Instance, Resource.Raw.ok); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 
 							}
@@ -414,7 +414,7 @@ namespace RentaTia
 							{
 								MainActivity.Instance.RunOnUiThread(() =>
 								{
-									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create((Android.Content.Context)MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
+									try { Android.Media.MediaPlayer mediaPlayer = Android.Media.MediaPlayer.Create(MainActivity.Instance, Resource.Raw.error); mediaPlayer.Completion += (sendera, ea) => mediaPlayer.Release(); mediaPlayer.Start(); } catch { }
 								});
 							}
 							ShowQuestionResult(false, _action, GameService.Instance.GameData.Settings.ShowFeedback || !_action.Finished);

@@ -60,8 +60,7 @@ namespace RentaTia
 		}
 
 		public static string GetVideoPath(string filename) {
-			var documentsPath = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), filename);
-			return documentsPath;
+			return Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), filename);
 		}
 
 		public static bool DeleteText(string filename) {
@@ -142,14 +141,13 @@ namespace RentaTia
 		public void SaveBytes(string gameDir, string filename, byte[] bytes) {
 			try{
 				var documentsPath = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
-				string dir = gameDir;
 
-				if (!Directory.Exists(dir))
+				if (!Directory.Exists(gameDir))
 				{
-				    Directory.CreateDirectory(dir);
+				    Directory.CreateDirectory(gameDir);
 				}
 
-				File.WriteAllBytes (Path.Combine (dir, filename), bytes);
+				File.WriteAllBytes (Path.Combine (gameDir, filename), bytes);
 			}
 			catch(Exception ex) {
 				_ = ex.Message; 
