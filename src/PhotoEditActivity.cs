@@ -105,7 +105,7 @@ namespace RentaTia
 							iv.SetImageBitmap(null);
 							iv.Dispose();
 						}
-						catch(Exception ex1)
+						catch(Exception ex)
 						{
 						}
 					}
@@ -119,7 +119,7 @@ namespace RentaTia
 							item.SetImageBitmap(null);
 							item.Dispose();
 						}
-						catch(Exception ex1)
+						catch(Exception ex)
 						{
 						}
 					}
