@@ -66,7 +66,7 @@ namespace RentaTia.Tests
 		{
 			var data = NewData();
 			var s = Run(data, LoadDemo2.Concat(new[] { "screen", "tap Start", "type answer 4", "tap okImage", "tap OK", "tap Snapshot", "camera " + Path.Combine(AppContext.BaseDirectory, "media", "qrcodes", "DEMO1-QR7.png"),
-				"tap imgTakePhoto", "wait 1", "tap btnTakePicture", "wait 1", "tap btnOk", "wait 1", "tap btnCreate", "tap Yes", "wait 20", "screen", "wifi off", "wait 1", "screen" }).ToArray()).Split("> screen");
+				"tap imgTakePhoto", "wait 1", "tap btnTakePicture", "wait 1", "tap btnOk", "wait 1", "tap btnCreate", "tap Yes", "wait 30", "screen", "wifi off", "wait 1", "screen" }).ToArray()).Split("> screen");
 			Assert.Matches("txtTimeRight \"Fixed Route\"\n.*\n *TextView txtTime \"00:00:[12]\\d\"\n *TextView txtScore \"Score : 0\"", s[1]);
 			Assert.Contains("TextView txtTime \"Game time is over\"\n        TextView txtScore \"Score : 30\"", s[2]);
 			Assert.Contains("Button btnMediaUpload \"Upload photos and videos\"", s[2]);
